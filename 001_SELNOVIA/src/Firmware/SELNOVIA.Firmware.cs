@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using System.IO;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using static SELNOVIA.Firmware.micFirmware;
 using System.Linq.Expressions;
 using System.Diagnostics;
 using System.Globalization;

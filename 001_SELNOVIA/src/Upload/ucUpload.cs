@@ -99,6 +99,11 @@ namespace SELNOVIA.Upload
 
         public void SerializeActiveStageToFile(string filename)
         {
+            XmlSerializer serializer = new XmlSerializer(typeof(ucUploadHistory));
+            using (TextWriter writer = new StreamWriter(filename))
+            {
+                serializer.Serialize(writer, myHistory);
+            }
         }
     }
 }

@@ -1,4 +1,9 @@
 using System;
+namespace SELNOVIA
+{
+    // Start value of the CRC register; NonZero1 is the CRC-16/CCITT start value.
+    public enum InitialCrcValue { NonZero1 = 0xffff }
+}
 namespace SELNOVIA.Utils
 {
     /// <summary>

@@ -681,16 +681,15 @@ namespace SELNOVIA.Controller.MMC100
                 case rxState.POS:
                     try
                     {
-                        // Replies without a comma are ignored. The result is written through
-                        // Host.Stages[Axis - 1], not to this instance, which treats Axis as
-                        // 1-based; an Axis of 0 would index -1 and end up in the catch block.
+                        // Replies without a comma are ignored. The result is written to this
+                        // stage, the one setState picked for the reply's axis.
                         if (msg.Contains(','))
                         {
                             int spot;
                             spot = msg.IndexOf(',');
-                            Host.Stages[Axis - 1].PositionTheoretical = Convert.ToDouble(msg.Substring(0, spot));
+                            PositionTheoretical = Convert.ToDouble(msg.Substring(0, spot));
                             msg = msg.Remove(0, spot + 1);
-                            Host.Stages[Axis - 1].PositionEncoder = Convert.ToDouble(msg);
+                            PositionEncoder = Convert.ToDouble(msg);
                         }
                     }
                     catch
