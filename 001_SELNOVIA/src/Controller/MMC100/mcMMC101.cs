@@ -1285,7 +1285,7 @@ namespace SELNOVIA.Controller.MMC100
                         break;
                     case rxState.DBD:
                         spot = msg.IndexOf(',');
-                        sb.Append("Axis #" + Axis.ToString() + " DeadBand: Encoder Count: " + msg.Substring(1, spot));
+                        sb.Append("Axis #" + Axis.ToString() + " DeadBand: Encoder Count: " + msg.Substring(1, spot - 1));
                         spot = msg.IndexOf(',');
                         msg = msg.Remove(0, spot + 1);
                         sb.Append(" TimeOut: " + msg);
@@ -1308,7 +1308,7 @@ namespace SELNOVIA.Controller.MMC100
                     case rxState.ENC:
                         msg = msg.Replace("#", "");
                         msg = msg.Replace(" ", "");
-                        sb.Append("Axis #" + Axis.ToString() + " Encoder Resolution: " + msg.Substring(1, (msg.Length - 1)) + " um");
+                        sb.Append("Axis #" + Axis.ToString() + " Encoder Resolution: " + msg + " um");
                         break;
                     case rxState.EPL:
                         msg = msg.Replace("#", "");
@@ -1456,7 +1456,7 @@ namespace SELNOVIA.Controller.MMC100
                         if (msg.Contains(','))
                         {
                             spot = msg.IndexOf(',');
-                            sb.Append("Axis #" + Axis.ToString() + " Calculated Position: " + msg.Substring(0, (spot - 1)));
+                            sb.Append("Axis #" + Axis.ToString() + " Calculated Position: " + msg.Substring(0, spot));
                             sb.Append("\n");
                             msg = msg.Remove(0, spot + 1);
                             sb.Append("Axis #" + Axis.ToString() + " Encoder Position: " + msg);
