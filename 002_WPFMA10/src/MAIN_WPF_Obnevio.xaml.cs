@@ -17,7 +17,6 @@ using Microsoft.Win32;
 using SELNOVIA.Controller;
 using SELNOVIA.Controller.MMC100;
 using SELNOVIA.COMM;
-using SELNOVIA.COMM.DIAG;
 
 
 using System.Diagnostics.Eventing.Reader;
@@ -26,7 +25,7 @@ using System.Globalization;
 
 namespace WPF_MA10
 {
-  public partial class mainObnevio : System.Windows.Window
+  public partial class mainMicos : System.Windows.Window
   {
     public void respComClosed()
     {
@@ -60,7 +59,7 @@ namespace WPF_MA10
       tmrRequestPosition.IsEnabled = false;
       tmrMotionTestProgram.IsEnabled = false;
       tmrMotionLoopProgram.IsEnabled = false;
-      myController.OpMode = mcMMC100.opStates.SYSTEM_INITIALIZATION;
+      myController.OpMode = opStates.SYSTEM_INITIALIZATION;
       if (tmrQuerySystem != null)
       {
         tmrQuerySystem.IsEnabled = false;
@@ -87,7 +86,7 @@ namespace WPF_MA10
     /// </summary>
     public void respComFailed(String status)
     {
-      myController.OpMode = mcMMC100.opStates.SYSTEM_INITIALIZATION;
+      myController.OpMode = opStates.SYSTEM_INITIALIZATION;
 
       lblComStatus.Content = myPort.PortName + " : " + status;
 
@@ -253,7 +252,7 @@ namespace WPF_MA10
 
     private void btnCmdRead_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         if (actCmd != null)
         {
@@ -551,7 +550,7 @@ namespace WPF_MA10
 
     private void btMotionStop_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         // Stop is followed at once by a status request so the display reflects the halted stage.
         TransmitActiveStageCmd("EST", false);
@@ -561,7 +560,7 @@ namespace WPF_MA10
 
     private void btnMoveTargetPos1_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         TransmitActiveStageCmd("MVA", tbMovTargPos1.Text);
         // After a move the status is requested and rapid position polling starts, so the position
@@ -573,7 +572,7 @@ namespace WPF_MA10
 
     private void btnMoveTargetPos2_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         TransmitActiveStageCmd("MVA", tbMovTargPos2.Text);
         TransmitActiveStageRequest("STA");
@@ -613,7 +612,7 @@ namespace WPF_MA10
 
     private void btnMovePosRPos_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         try
         {
@@ -630,7 +629,7 @@ namespace WPF_MA10
 
     private void btnMoveNegRPos_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         try
         {
@@ -661,7 +660,7 @@ namespace WPF_MA10
 
     private void btnSetZero_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == mcMMC100.opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.SYSTEM_RUNNING)
       {
         // Zeroing also starts rapid polling so the new origin shows at once.
         TransmitActiveStageCmd("ZRO");

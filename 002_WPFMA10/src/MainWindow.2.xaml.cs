@@ -32,7 +32,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 
-using mMicosXY;
 
 namespace WPF_MA10   //=================================================================================
 {
@@ -872,6 +871,18 @@ namespace WPF_MA10   //=========================================================
             }
         }
 
+        /// <summary>
+        /// Text that starts with an axis ("0LCK23982", "2VER?", "%2END") is queued as it is. Text
+        /// without one ("VEL5") goes to the active axis, since mcMessage marks it invalid.
+        /// </summary>
+        private void TransmitCommand(String msg)
+        {
+            if (Char.IsDigit(msg[0]) || msg[0] == '%')
+                TransmitCommand(msg, false);
+            else
+                TransmitActiveStageCmd(msg, false);
+        }
+
         private void sendMessage(mcMessage msg)
         {
             if(myPort.IS_IP_OPEN())
@@ -904,7 +915,7 @@ namespace WPF_MA10   //=========================================================
             if (!(activeAxis == -1))
                 myController.setActiveStage(activeAxis);
         }
-        private void TransmitActiveStageCmd(String cmd, String val, Boolean visible)
+        private void TransmitActiveStageCmd(String cmd, String val, Boolean visible = false)
         {
             if (myController.Stages.Count > 0)
                 TransmitCommand(myController.ActiveStage.Axis + cmd + val, visible);
@@ -923,7 +934,7 @@ namespace WPF_MA10   //=========================================================
             if (myController.Stages.Count > 0)
                 TransmitCommand(myController.ActiveStage.Axis + cmd + val1 + "," + val2 + "," + val3, visible);
         }
-        private void TransmitActiveStageCmd(String cmd, Boolean visible)
+        private void TransmitActiveStageCmd(String cmd, Boolean visible = false)
         {
             if (myController.Stages.Count > 0)
                 TransmitCommand(myController.ActiveStage.Axis + cmd, visible);
@@ -933,7 +944,7 @@ namespace WPF_MA10   //=========================================================
         /// Builds a query for the active axis: axis 2 with "POS" queues "2POS?". Nothing is queued
         /// while there are no stages.
         /// </summary>
-        private void TransmitActiveStageRequest(String cmd, Boolean visible)
+        private void TransmitActiveStageRequest(String cmd, Boolean visible = false)
         {
             if (myController.Stages.Count > 0)
                 TransmitCommand(myController.ActiveStage.Axis + cmd + "?", visible);

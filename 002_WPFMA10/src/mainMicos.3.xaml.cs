@@ -26,19 +26,7 @@ namespace WPF_MA10
     /// </summary>
     public partial class mainMicos 
     {
-        #region Properties
-
-        public ObservableCollection<string> AxisVals { get; set; }
-
-        public Queue<mcMessage> MsgQue { get; set; }
-
-        #endregion
-
         #region Constants
-        /// <summary>
-        /// QueueSendTimer is not read anywhere in this file.
-        /// </summary>
-        private const int QueueSendTimer = 20;
         /// <summary>
         /// TRACE_TIMEOUT is the delay in milliseconds between firmware polls in the Motion branch.
         /// </summary>
@@ -46,43 +34,7 @@ namespace WPF_MA10
         #endregion
 
         #region Fields
-        private SELNOVIA.COMM.ucCommSerial myPort;
-
         private Boolean nd_conf_flag = true;
-        #endregion
-
-        #region Timers
-        private DispatcherTimer tabTimeout;
-
-       
-        private int tab_ticks = 0;
-        #endregion
-
-        #region Command Tab Fields
-        public bool flagCommand { get; set; }
-        public bool commandVER { get; set; }
-
-
-        #endregion
-
-        #region Command Queing Fields
-        private int num_of_commands;
-        private int[] ThisIsNewAxis;
-        private int[] SystemAxesTreeViewItem;
-        private string[] SATVI_names;
-        #endregion
-
-
-        public mcMMC100 myController;
-
-        
-
-        #region Control State Fields 
-
-        private Boolean tabbing = false;
-        string tab_name;
-
-        private Boolean SATVI_flag = false;
         #endregion
         #region Command Queing Functions 
 

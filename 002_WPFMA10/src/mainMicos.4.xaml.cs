@@ -8,9 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using WPF_MA10.Models;
-using WPF_MA10.ViewModels;
-using WPF_MA10.Views;
 using SELNOVIA.Controller.MMC100;
 using SELNOVIA.COMM;
 

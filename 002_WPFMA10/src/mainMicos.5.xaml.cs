@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Interop;
 using SELNOVIA;
 using SELNOVIA.Controller.MMC100;
-using SELNOVIA.SerialPorts;
 using System.Windows.Media.Media3D;
 using LiveCharts.Helpers;
 using System.Windows.Controls;

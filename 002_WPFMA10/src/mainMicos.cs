@@ -17,7 +17,6 @@ using System.Xml.Linq;
 using System.Windows.Markup;
 using LiveCharts;
 using LiveCharts.Wpf;
-using SELNOVIA.Targets;
 using SELNOVIA.Controller;
 using SELNOVIA.Controller.MMC100;
 

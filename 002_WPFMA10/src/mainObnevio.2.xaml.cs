@@ -21,7 +21,7 @@ namespace WPF_MA10
     /// <summary>
     /// Interaction logic for mainObnevio.xaml
     /// </summary>
-    public partial class mainObnevio : Window
+    public partial class mainMicos : Window
     {
         /// <summary>
         /// The per-axis units and savestate are indexed by the axis combo position. The catch sets
@@ -34,14 +34,14 @@ namespace WPF_MA10
             try
             {
                 Properties.Settings.Default.DisplayIsLinear = false;
-                mainObnevio.Axis_display_units[cbCmdAxis.SelectedIndex] = "Angular";
+                Axis_display_units[cbCmdAxis.SelectedIndex] = "Angular";
                 Properties.Settings.Default.savestate[cbCmdAxis.SelectedIndex] = 1;
                 UpdateDisplaySteps();
             }
             catch (IndexOutOfRangeException)
             {
                 Properties.Settings.Default.DisplayIsLinear = true;
-                mainObnevio.Axis_display_units[cbCmdAxis.SelectedIndex] = "Linear";
+                Axis_display_units[cbCmdAxis.SelectedIndex] = "Linear";
                 UpdateDisplaySteps();
             }
         }
@@ -559,6 +559,15 @@ namespace WPF_MA10
         }
 
         /// <summary>
+        /// Stores the uploaded values as the start-up settings of the active stage, with the same SAV
+        /// command btnSaveParams_Click sends.
+        /// </summary>
+        private void saveSettings()
+        {
+            TransmitActiveStageCmd("SAV");
+        }
+
+        /// <summary>
         /// Verification runs in two stages. This method collects the expected command names into
         /// msg_responses. It then sends every file line that has no '*', one line per 190 ms tick.
         /// finishVerify later compares each line against settings_responses.
@@ -775,6 +784,14 @@ namespace WPF_MA10
             // This runs before the first timer4 tick, so settings_responses is empty when the
             // first line goes out.
             settings_responses = new List<string>();
+        }
+
+        /// <summary>
+        /// Returns the index of the first entry equal to text, or -1 when there is none.
+        /// </summary>
+        private int IndexOfStringInList(List<string> list, string text)
+        {
+            return list.IndexOf(text);
         }
 
         /// <summary>

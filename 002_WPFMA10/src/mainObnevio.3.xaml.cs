@@ -19,7 +19,7 @@ using System.Threading;
 
 namespace WPF_MA10
 {
-    public partial class mainObnevio : Window
+    public partial class mainMicos : Window
     {
         /*----------------------------------------------------------------------------*/
         /* This function is used to contain all of the information posted directly    */

@@ -13,7 +13,7 @@ using Microsoft.Win32;
 
 namespace WPF_MA10
 {
-    public partial class mainObnevio : Window
+    public partial class mainMicos : Window
     {
         #region Motor Control Method Event Handler
 
@@ -326,7 +326,7 @@ namespace WPF_MA10
                                 // VMX and AMX are opened only in CONFIG mode and only for the
                                 // firmware prefixes checked below. The default-mode handler locks
                                 // them in every case.
-                                if (myController.OpMode == MMC100.opStates.CONFIG)    // controller is off so allow the virtual address to change its values
+                                if (myController.OpMode == SELNOVIA.Controller.MMC100.opStates.CONFIG)    // controller is off so allow the virtual address to change its values
                                 {
                                     if (myController.ActiveStage.FirmwareVersion != null)
                                     {
