@@ -841,8 +841,8 @@ namespace WPF_MA10   //=========================================================
         #region "Serial Message Processing"
         /// <summary>
         /// The command is upper-cased only to pick special handling; the queued message keeps the
-        /// text as typed. HOM also starts slow status polling. ERR gets a Delay of 4 queue ticks,
-        /// applied after it is sent. If building the mcMessage throws, the exception is traced and
+        /// text as typed. HOM also marks homing active and starts slow status polling. ERR gets a
+        /// Delay of 4 queue ticks, applied after it is sent. If building the mcMessage throws, the exception is traced and
         /// nothing is queued.
         /// </summary>
         private void TransmitCommand(String msg, Boolean visible)
@@ -855,6 +855,7 @@ namespace WPF_MA10   //=========================================================
                 {
                     case "HOM":
                         turnOnRequestSystemStatus(SYSTEM_STATUS_DELAY_SLOW);
+                        homeActive = true;
                         break;
                     case "ERR":
                         tempMcMsg.Delay = 4;

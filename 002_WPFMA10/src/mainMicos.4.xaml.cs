@@ -376,9 +376,9 @@ namespace WPF_MA10
                 // Read existing content
                 List<string> existingContent = new List<string>();
                 // Without an existing file, the new block becomes the whole file.
-                if (File.Exists("settings.ini"))
+                if (File.Exists(iniFilePath))
                 {
-                    existingContent = File.ReadAllLines("settings.ini").ToList();
+                    existingContent = File.ReadAllLines(iniFilePath).ToList();
                 }
 
                 // Check if the key exists in the content
@@ -418,7 +418,7 @@ namespace WPF_MA10
                 existingContent.AddRange(combinedList);
 
                 // Write the modified content back to the file
-                File.WriteAllLines("settings.ini", existingContent);
+                File.WriteAllLines(iniFilePath, existingContent);
             }
             catch (Exception ex)
             {
@@ -439,7 +439,7 @@ namespace WPF_MA10
 
 
                 // Read all lines from the file
-                List<string> fileContent = File.ReadAllLines("settings.ini").ToList();
+                List<string> fileContent = File.ReadAllLines(iniFilePath).ToList();
                 bool wasFound = false;
 
                 // Check if port is IP then search for IP number; else search for PortName
