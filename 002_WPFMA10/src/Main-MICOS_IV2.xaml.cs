@@ -554,6 +554,12 @@ namespace WPF_MA10
             // The loss timer is stopped so a closed port does not call stop_All_IP again on every
             // tick.
             tmr_ip_loss.Stop();
+            // As when the serial port closes: no axes until the next discovery.
+            myController.OpMode = opStates.SYSTEM_INITIALIZATION;
+            if (tmrQuerySystem != null)
+            {
+                tmrQuerySystem.IsEnabled = false;
+            }
             tmrSystemUpdate.IsEnabled = false;
             tmrRequestPosition.IsEnabled = false;
             lblDisplayStatusMessaage.Visibility = System.Windows.Visibility.Hidden;
@@ -562,6 +568,7 @@ namespace WPF_MA10
             // Serial port polling is restarted here because StartIpTimers turned it off while
             // Ethernet is in use.
             iniTimerQueryAvailableSerialPorts();
+            enableQueryAvailablePorts();
             tmrSendQueue.IsEnabled = false;
 
         }

@@ -1140,7 +1140,7 @@ namespace WPF_MA10
         private void miPreferences_Click(object sender, RoutedEventArgs e)
         {
             // create the window
-            mySettings = new wpfSettings(!(WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal),
+            mySettings = new wpfSettings(WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal,
                 WPF_MA10.Properties.Settings.Default.DisplayPositionInTerminal, WPF_MA10.Properties.Settings.Default.DisplaySystemStatusInTerminal, WPF_MA10.Properties.Settings.Default.DisplayMotorOnInTerminal,
                 WPF_MA10.Properties.Settings.Default.MaximumAxisScan);
             // Setting Owner is what lets CenterOwner place the window over this one.
