@@ -1011,16 +1011,15 @@ namespace WPF_MA10   //=========================================================
                                        // never displayed any data.
             {
                 // Over Ethernet, trace data arrives in pieces and is collected in IP_Trace_Buffer.
-                // Collection ends when a piece contains "#" plus the sample count from
+                // Collection ends with the piece that contains "#" plus the sample count from
                 // SamplesNumber. The buffer is then parsed and emptied.
+                IP_Trace_Buffer += msgIn.Trim();
                 if (msgIn.Contains("#"+SamplesNumber.Text.Trim()))
                 {
                     traceTimeout.Stop();
                     parseTraceData(IP_Trace_Buffer);
                     IP_Trace_Buffer = "";
                 }
-                else
-                    IP_Trace_Buffer += msgIn.Trim();
 
             }
             else
