@@ -479,7 +479,6 @@ namespace WPF_MA10
                         settingsProgress.Value = settingsProgress.Maximum;
                         timer2.Stop();
                         resumeAllTimers();
-                        tmrSendQueue.Stop();
                         cbCmdAxis.IsEnabled = true;
                     }
                     else
@@ -694,7 +693,7 @@ namespace WPF_MA10
                 timer4.Interval = TimeSpan.FromMilliseconds(190);
                 timer4.Tick += (sender2, e2) =>
                 {
-                    if (i > lines.Length)
+                    if (i >= lines.Length)
                     {
                         if (msg_responses.Contains("ERROR!"))
                         {
@@ -708,7 +707,7 @@ namespace WPF_MA10
 
                         timer4.Stop();
                         resumeAllTimers();
-                        for (int p = 0; p < msg_responses.Count; p++)
+                        for (int p = 0; p < msg_responses.Count && p < settings_responses.Count; p++)
                         {
                             if (settings_responses[p] != "done")
                             {
@@ -864,7 +863,6 @@ namespace WPF_MA10
                         settingsProgress.Value = settingsProgress.Maximum;
                         timer2.Stop();
                         resumeAllTimers();
-                        tmrSendQueue.Stop();
                         cbCmdAxis.IsEnabled = true;
 
                          // msg_responses is cleared only here, after the check above has read it.
