@@ -22,7 +22,6 @@ namespace LiveCharts
     /// </summary>
     public enum ZoomingOptions
     {
-        None,
         Xy
     }
 }
