@@ -38,12 +38,12 @@ namespace WPF_MA10
         public double PositionEncoder;
 
         /// <summary>
-        /// This class never assigns these lists. In trace mode they must be set before
-        /// iniTraceDisplay, openTrace or closing the window.
+        /// These start empty: openTrace fills them, and the trace download assigns them before
+        /// iniTraceDisplay.
         /// </summary>
-        public List<double> TraceTheoretical;
-        public List<double> TraceEncoder;
-        public List<double> TraceDAC;
+        public List<double> TraceTheoretical = new List<double>();
+        public List<double> TraceEncoder = new List<double>();
+        public List<double> TraceDAC = new List<double>();
 
         //for multiple traces
         public List<double> TraceTheoretical2 = new List<double>();
@@ -560,7 +560,7 @@ namespace WPF_MA10
             // The filename stays null when the dialog is cancelled, and nothing is written.
             if (filename != null)
             {
-                // Nothing is saved until a trace has been assigned.
+                // Before any trace is loaded the lists are empty and only the labels are written.
                 if (TraceTheoretical != null)
                     using (StreamWriter writetext = new StreamWriter(filename))
                     {

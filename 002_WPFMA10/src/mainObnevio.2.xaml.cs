@@ -114,7 +114,7 @@ namespace WPF_MA10
             if (myController.OpMode == opStates.Configured)
             {
                 MsgQue.Clear();
-                TransmitActiveStageRequest("INI");
+                TransmitActiveStageCmd("INI");
                 btINI.Focusable = false;
                 btINI.IsHitTestVisible = false;
                 btINI.Opacity = .5;
@@ -864,6 +864,8 @@ namespace WPF_MA10
                         timer2.Stop();
                         resumeAllTimers();
                         cbCmdAxis.IsEnabled = true;
+                        settingsUploading = false;
+                        settingsVerifying = false;
 
                          // msg_responses is cleared only here, after the check above has read it.
                          msg_responses = new List<string>();
@@ -997,7 +999,10 @@ namespace WPF_MA10
         {
             bool flag = true;
             string value = "";
-            // SelectedItem must be set when the drop-down closes; a null item throws here.
+            if (cb_selected_stage.SelectedItem == null)
+            {
+                return;
+            }
             value = cb_selected_stage.SelectedItem.ToString();
 
             // "None" disables upload and verify and clears the file flag. Any other entry loads a
@@ -1226,7 +1231,7 @@ namespace WPF_MA10
                 {
                     cmd_index = 0;
                     commands = parsePGMTextBox();
-                    firstRun = false;
+                    firstRun = commands == null;
                 }
 
 
@@ -1403,8 +1408,8 @@ namespace WPF_MA10
             {
                 TransmitActiveStageCmd("ERA", pgmListBox.SelectedIndex.ToString());
                 // currentPrograms has no entry for the new-program slot, so list entry n maps to
-                // index n - 1.
-                currentPrograms.RemoveAt(pgmListBox.SelectedIndex - 1);
+                // index n - 1. The erased program's entry stays, empty, so the others keep their place.
+                currentPrograms[pgmListBox.SelectedIndex - 1] = "";
                 PGM_TextBox.Document.Blocks.Clear();
                 // Selecting slot 0 leaves the box ready for a new program.
                 pgmListBox.SelectedIndex = 0;
