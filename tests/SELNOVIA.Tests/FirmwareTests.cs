@@ -16,7 +16,7 @@ namespace SELNOVIA.Tests
 
         public void Dispose()
         {
-            // Flash keeps its hex file open, which stops the delete on Windows.
+            // A file still open would stop the delete on Windows.
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
@@ -64,6 +64,19 @@ namespace SELNOVIA.Tests
             string stored = Path.Combine(_dir, "out.hex");
             hex.storeToFile(stored);
             Assert.Equal(new[] { ":020000040000FA", DATA_ROW, ":00000001FF" }, File.ReadAllLines(stored), StringComparer.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void UnwrittenEntriesAreStoredAsErasedFlash()
+        {
+            var hex = new ucsHexFile();
+            hex.generateBlankFile();
+            hex.MergeProgramMemory(new ucsHexField("000008") { Data = { "123456", "ABCDEF" } });
+            string stored = Path.Combine(_dir, "blank.hex");
+            hex.storeToFile(stored);
+            string[] lines = File.ReadAllLines(stored);
+            Assert.Equal(":10000000FFFFFF00FFFFFF00FFFFFF00FFFFFF00FC", lines[1], StringComparer.OrdinalIgnoreCase);
+            Assert.Equal(":1000100056341200EFCDAB00FFFFFF00FFFFFF00E3", lines[2], StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]

@@ -90,10 +90,10 @@ public class ucsHexFolder {
       UploadStatus.Insert(0, new ucsHexStatus(state, progress));
     }
     public void UpdateUloadStatus(string progress) {
-      // This takes the oldest entry, at the end of the list, and reinserts it at the front with
-      // new progress. An empty UploadStatus throws here.
-      string swap = UploadStatus[_UploadStatus.Count - 1].State;
-      UploadStatus.RemoveAt(_UploadStatus.Count - 1);
+      // This takes the newest entry, at the front of the list, and reinserts it there with new
+      // progress. An empty UploadStatus throws here.
+      string swap = UploadStatus[0].State;
+      UploadStatus.RemoveAt(0);
       NewUploadStatus(swap, progress);
     }
 
@@ -528,8 +528,13 @@ public class Page {
       myStream = new StreamReader(fileloc);
       HexFile  = new Folder.File();
 
-      while ((line = myStream.ReadLine()) != null) {
-        HexFile.Entry.Add(new Folder.Record(line));
+      try {
+        while ((line = myStream.ReadLine()) != null) {
+          HexFile.Entry.Add(new Folder.Record(line));
+        }
+      }
+      finally {
+        myStream.Close();
       }
 
       // UpperMemory holds the base set by the last type 02 record, and it is added to every data
@@ -592,9 +597,9 @@ public class Page {
       String line = null;
       int len;
 
-      // The Flash constructor has already read this stream to its end, so on that same stream this
-      // loop finds no lines and returns false.
-      while ((line = myStream.ReadLine()) != null) {
+      // The Flash constructor has already read this stream to its end and closed it, so this loop
+      // finds no lines and returns false.
+      while (myStream.BaseStream != null && (line = myStream.ReadLine()) != null) {
         if (line.Length > 9) {
           if (line.Substring(0, 1) == ":") {
             switch (line.Substring(7, 2)) {

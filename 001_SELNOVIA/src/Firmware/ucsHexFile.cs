@@ -260,15 +260,17 @@ namespace SELNOVIA.Firmware
                     
 
                     // Each row becomes one 16-byte data record. Every 24-bit entry is
-                    // byte-reversed and padded with "00" to four bytes. A row needs all four
-                    // entries or Data[i] throws.
+                    // byte-reversed and padded with "00" to four bytes. Unwritten "xxxxxx"
+                    // entries are stored as erased flash, as TransmitData sends them. A row needs
+                    // all four entries or data[i] throws.
+                    string[] data = hexF.Data.Select(d => d == "xxxxxx" ? "FFFFFF" : d).ToArray();
                     line.Append(":10");
                     line.Append(hexF.DoubleAddressLow);
                     line.Append("00");
-                    line.Append(hexF.Data[0].Substring(4, 2) + hexF.Data[0].Substring(2, 2) + hexF.Data[0].Substring(0, 2) + "00");
-                    line.Append(hexF.Data[1].Substring(4, 2) + hexF.Data[1].Substring(2, 2) + hexF.Data[1].Substring(0, 2) + "00");
-                    line.Append(hexF.Data[2].Substring(4, 2) + hexF.Data[2].Substring(2, 2) + hexF.Data[2].Substring(0, 2) + "00");
-                    line.Append(hexF.Data[3].Substring(4, 2) + hexF.Data[3].Substring(2, 2) + hexF.Data[3].Substring(0, 2) + "00");
+                    line.Append(data[0].Substring(4, 2) + data[0].Substring(2, 2) + data[0].Substring(0, 2) + "00");
+                    line.Append(data[1].Substring(4, 2) + data[1].Substring(2, 2) + data[1].Substring(0, 2) + "00");
+                    line.Append(data[2].Substring(4, 2) + data[2].Substring(2, 2) + data[2].Substring(0, 2) + "00");
+                    line.Append(data[3].Substring(4, 2) + data[3].Substring(2, 2) + data[3].Substring(0, 2) + "00");
                     // Checksum covers the 20 bytes after the colon: count, address, type and 16
                     // data bytes.
                     line.Append(micUtils.HexFileCRC(line.ToString().Substring(1, 40)));
@@ -400,130 +402,136 @@ namespace SELNOVIA.Firmware
 
             Stream = new StreamReader(filename);
 
-            while ((line = Stream.ReadLine()) != null)
+            try
             {
-                valid = true;
-
-                // 11 characters is the shortest line: colon, count, address, type and checksum.
-                if (line.Length < 11)
+                while ((line = Stream.ReadLine()) != null)
                 {
-                    valid = false;
-                    ErrorArrayLength++;
-                }
+                    valid = true;
 
-                if (!line.StartsWith(":"))
-                {
-                    valid = false;
-                    ++ErrorArrayFormat;
-                }
-
-                // Characters 7..8 hold the record type.
-                String rt = valid ? line.Substring(7, 2) : null;
-                if (valid)
-                {
-                    switch (rt)
+                    // 11 characters is the shortest line: colon, count, address, type and checksum.
+                    if (line.Length < 11)
                     {
-                        case "00":
-                            numBytes = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
-                            addr = micUtils.HexToInt(line.Substring(3, 4));
-                            // File addresses count bytes and this model counts words, so the byte
-                            // address is halved.
-                            addr /= 2;
-                            // Word addresses below 0xF80000 go to program rows, all others to
-                            // config rows.
-                            if (addr + uAddr < 0xf80000)
-                            {
-                                ucsHexField hexF = new ucsHexField(micUtils.IntToHex24(addr + uAddr));
+                        valid = false;
+                        ErrorArrayLength++;
+                    }
 
-                                // The line must be exactly 11 characters plus two per data byte.
-                                if (line.Length == (11 + (numBytes * 2)))
+                    if (!line.StartsWith(":"))
+                    {
+                        valid = false;
+                        ++ErrorArrayFormat;
+                    }
+
+                    // Characters 7..8 hold the record type.
+                    String rt = valid ? line.Substring(7, 2) : null;
+                    if (valid)
+                    {
+                        switch (rt)
+                        {
+                            case "00":
+                                numBytes = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
+                                addr = micUtils.HexToInt(line.Substring(3, 4));
+                                // File addresses count bytes and this model counts words, so the byte
+                                // address is halved.
+                                addr /= 2;
+                                // Word addresses below 0xF80000 go to program rows, all others to
+                                // config rows.
+                                if (addr + uAddr < 0xf80000)
                                 {
-                                    if (numBytes % 4 == 0)
+                                    ucsHexField hexF = new ucsHexField(micUtils.IntToHex24(addr + uAddr));
+
+                                    // The line must be exactly 11 characters plus two per data byte.
+                                    if (line.Length == (11 + (numBytes * 2)))
                                     {
-                                        addr = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
-                                        addr /= 2;
-
-                                        StringBuilder data = new StringBuilder(numBytes * 2);
-                                        data.Append(line.Substring(9, numBytes * 2));
-
-                                        // Each 4 file bytes give one 24-bit entry. The three low
-                                        // bytes are reversed and the fourth byte is dropped.
-                                        // "12345600" gives "563412".
-                                        for (int i = 0; i < (numBytes / 4); i++)
+                                        if (numBytes % 4 == 0)
                                         {
-                                            hexF.Data.Add(data.ToString().Substring(4, 2) + data.ToString().Substring(2, 2) + data.ToString().Substring(0, 2));
-                                            data.Remove(0, 8);
-                                            addr += 2;
+                                            addr = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
+                                            addr /= 2;
+
+                                            StringBuilder data = new StringBuilder(numBytes * 2);
+                                            data.Append(line.Substring(9, numBytes * 2));
+
+                                            // Each 4 file bytes give one 24-bit entry. The three low
+                                            // bytes are reversed and the fourth byte is dropped.
+                                            // "12345600" gives "563412".
+                                            for (int i = 0; i < (numBytes / 4); i++)
+                                            {
+                                                hexF.Data.Add(data.ToString().Substring(4, 2) + data.ToString().Substring(2, 2) + data.ToString().Substring(0, 2));
+                                                data.Remove(0, 8);
+                                                addr += 2;
+                                            }
+                                            Record.Add(hexF);
                                         }
-                                        Record.Add(hexF);
+                                        else
+                                            ErrorDataLenght++;
                                     }
                                     else
-                                        ErrorDataLenght++;
+                                        ErrorArrayLength++;
+
                                 }
                                 else
-                                    ErrorArrayLength++;
-
-                            }
-                            else
-                            {
-                                ucsHexField hexF = new ucsHexField(micUtils.IntToHex24(addr + uAddr));
-
-                                if (line.Length == (11 + (numBytes * 2)))
                                 {
-                                    if (numBytes % 4 == 0)
+                                    ucsHexField hexF = new ucsHexField(micUtils.IntToHex24(addr + uAddr));
+
+                                    if (line.Length == (11 + (numBytes * 2)))
                                     {
-                                        addr = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
-                                        addr /= 2;
-
-                                        StringBuilder data = new StringBuilder(numBytes * 2);
-                                        data.Append(line.Substring(9, numBytes * 2));
-
-                                        for (int i = 0; i < (numBytes / 4); i++)
+                                        if (numBytes % 4 == 0)
                                         {
-                                            hexF.Data.Add(data.ToString().Substring(4, 2) + data.ToString().Substring(2, 2) + data.ToString().Substring(0, 2));
-                                            data.Remove(0, 8);
-                                            addr += 2;
+                                            addr = int.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
+                                            addr /= 2;
+
+                                            StringBuilder data = new StringBuilder(numBytes * 2);
+                                            data.Append(line.Substring(9, numBytes * 2));
+
+                                            for (int i = 0; i < (numBytes / 4); i++)
+                                            {
+                                                hexF.Data.Add(data.ToString().Substring(4, 2) + data.ToString().Substring(2, 2) + data.ToString().Substring(0, 2));
+                                                data.Remove(0, 8);
+                                                addr += 2;
+                                            }
+                                            Config.Add(hexF);
                                         }
-                                        Config.Add(hexF);
+                                        else
+                                            ErrorDataLenght++;
                                     }
                                     else
-                                        ErrorDataLenght++;
+                                        ErrorArrayLength++;
+
+                                }
+                                break;
+
+                            case "01":
+                                // Display strings are refreshed only when an end-of-file record is
+                                // read.
+                                syncDispField();
+                               break;
+
+                            case "04":
+                                numBytes = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
+                                if (numBytes == 2)
+                                {
+                                    // Upper 16 bits of the byte address, converted to words. "0001"
+                                    // gives 0x10000 / 2 = 0x8000.
+                                    uAddr = int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
+                                    uAddr <<= 16;
+                                    uAddr /= 2;
                                 }
                                 else
-                                    ErrorArrayLength++;
-
-                            }
-                            break;
-
-                        case "01":
-                            // Display strings are refreshed only when an end-of-file record is
-                            // read.
-                            syncDispField();
-                           break;
-
-                        case "04":
-                            numBytes = int.Parse(line.Substring(1, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
-                            if (numBytes == 2)
-                            {
-                                // Upper 16 bits of the byte address, converted to words. "0001"
-                                // gives 0x10000 / 2 = 0x8000.
-                                uAddr = int.Parse(line.Substring(9, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
-                                uAddr <<= 16;
-                                uAddr /= 2;
-                            }
-                            else
-                                ErrorUpperMem++;
-                            break;
+                                    ErrorUpperMem++;
+                                break;
 
 
-                        default:
-                            ErrorRecordType++;
-                            break;
+                            default:
+                                ErrorRecordType++;
+                                break;
 
+                        }
                     }
                 }
             }
-            Stream.Close();
+            finally
+            {
+                Stream.Close();
+            }
 
         }
 

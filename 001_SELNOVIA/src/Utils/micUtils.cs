@@ -356,13 +356,16 @@ namespace SELNOVIA.Utils
             return rtn;
         }
 
+        private static System.Random _prng = new System.Random();
+
         public static double NextDouble(double min, double max)
         {
             System.Random prng;
             double range;
             double decimalValue;
-            // A new Random per call takes a time-based seed. The result lies in [min, max).
-            prng = new System.Random();
+            // One shared Random, seeded once from the time, so calls in quick succession give
+            // different values. The result lies in [min, max).
+            prng = _prng;
             range = max - min;
             decimalValue = prng.NextDouble();
             return decimalValue * range + min;

@@ -204,8 +204,14 @@ namespace SELNOVIA.Controller.MMC100
         {
             XmlSerializer ser = new XmlSerializer(typeof(mcser_MMC101));
             TextReader rdr = new StreamReader(filename);
-            SerialClone = (mcser_MMC101)ser.Deserialize(rdr);
-            rdr.Close();
+            try
+            {
+                SerialClone = (mcser_MMC101)ser.Deserialize(rdr);
+            }
+            finally
+            {
+                rdr.Close();
+            }
 
             // Copy from serialized clone to actual stage
             CopyCloneToActiveState();
@@ -273,8 +279,8 @@ namespace SELNOVIA.Controller.MMC100
                     }
                     else if (Stages.Count !=0 )
                     {
-                        // Worked example: with 3 stages found, DiscoveryMax = 18 * 3 + 1 = 55.
-                        DiscoveryMax = (18 * Stages.Count)+1;      // max number of packets to tx DiscoveryMax includes this outoing datagram.
+                        // Worked example: with 3 stages found, DiscoveryMax = 19 * 3 + 1 = 58.
+                        DiscoveryMax = (19 * Stages.Count)+1;      // max number of packets to tx DiscoveryMax includes this outoing datagram.
                         DiscoveryState = 2;                        // Move onto full discovery of axes.
                         DiscoverySubState = 0;
                         // Back in NORMAL mode, replies are decoded into the existing stage chosen

@@ -659,9 +659,9 @@ namespace SELNOVIA.Controller.MMC100
                     try
                     {
                         // Up to three fields. "2.5,0.1,0.05" gives Kp 2.5, Ki 0.1 and Kd 0.05. Ki
-                        // is parsed only when its field is at least two characters long (spot >
-                        // 1), and Kd only when the rest is longer than one character. Otherwise
-                        // the value is set to 0 without parsing, so "1,0,0" gives Ki 0 and Kd 0.
+                        // is parsed only when its field is not empty (spot > 0), and Kd only when
+                        // the rest is not empty. Otherwise the value is set to 0 without parsing,
+                        // so "1,,5" gives Ki 0 and Kd 5.
                         int spot;
                         spot = msg.IndexOf(',');
                         PIDkp = Convert.ToSingle(msg.Substring(0, spot));
@@ -669,9 +669,9 @@ namespace SELNOVIA.Controller.MMC100
                         // With no second comma, spot is -1: Ki becomes 0, Remove(0, 0) leaves the
                         // remainder unchanged, and the remainder is used as Kd.
                         spot = msg.IndexOf(',');
-                        PIDki = (spot > 1) ? Convert.ToSingle(msg.Substring(0, spot)) : 0;
+                        PIDki = (spot > 0) ? Convert.ToSingle(msg.Substring(0, spot)) : 0;
                         msg = msg.Remove(0, spot + 1);
-                        PIDkd = (msg.Length > 1) ? Convert.ToSingle(msg) : 0;
+                        PIDkd = (msg.Length > 0) ? Convert.ToSingle(msg) : 0;
                     }
                     catch
                     {
@@ -1227,13 +1227,13 @@ namespace SELNOVIA.Controller.MMC100
         }
 
         /// <summary>
-        /// The header uses the first seven characters of FirmwareVersion. Substring throws
-        /// ArgumentOutOfRangeException if the string is shorter than seven characters.
+        /// The header uses the first seven characters of FirmwareVersion, or all of it when it is
+        /// shorter, such as the default "?".
         /// </summary>
         public TreeViewItem populateTree()
         {
             TreeViewItem AxisNode = new TreeViewItem();
-            AxisNode.Header = FirmwareVersion.Substring(0, 7) + " - Axis: " + Axis.ToString();
+            AxisNode.Header = FirmwareVersion.Substring(0, Math.Min(7, FirmwareVersion.Length)) + " - Axis: " + Axis.ToString();
 
             AxisNode.IsExpanded = true;
 
@@ -1472,11 +1472,11 @@ namespace SELNOVIA.Controller.MMC100
                         break;
                     case rxState.TLN:
                         msg = msg.Replace("#", "");
-                        sb.Append("Axis #" + Axis.ToString() + " Negative Travel Limit: " + msg + " mm/s");
+                        sb.Append("Axis #" + Axis.ToString() + " Negative Travel Limit: " + msg + " mm");
                         break;
                     case rxState.TLP:
                         msg = msg.Replace("#", "");
-                        sb.Append("Axis #" + Axis.ToString() + " Positive Travel Limit: " + msg + " mm/s");
+                        sb.Append("Axis #" + Axis.ToString() + " Positive Travel Limit: " + msg + " mm");
                         break;
                     case rxState.VEL:
                         msg = msg.Replace("#", "");
