@@ -537,8 +537,17 @@ namespace WPF_MA10
 
         private void Open_Click(object sender, RoutedEventArgs e)
         {
-            // Passes the selected mode; -1 when nothing is selected.
-            openTrace(OverlayBox.SelectedIndex);
+            // Passes the selected mode; -1 when nothing is selected. A file that is not a trace
+            // (no '|' on one of its first three lines, a value that is not a number, or fewer
+            // than four lines) is reported instead of ending the program.
+            try
+            {
+                openTrace(OverlayBox.SelectedIndex);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentOutOfRangeException || ex is IndexOutOfRangeException)
+            {
+                System.Windows.MessageBox.Show("Not a trace file: " + ex.Message, "Open Trace File");
+            }
         }
 
         private void Save_Click(object sender, RoutedEventArgs e)
@@ -619,9 +628,9 @@ namespace WPF_MA10
 
                 string[] lines = System.IO.File.ReadAllLines(dlg.FileName);
                 // The substring keeps the first '|', so Split yields an empty first token that is
-                // skipped below. A line with no '|' makes IndexOf return -1 and Substring throw.
-                // The file therefore needs at least four lines, and each of the first three must
-                // hold at least one value.
+                // skipped below. A line with no '|' makes IndexOf return -1 and Substring throw,
+                // which Open_Click reports. The file therefore needs at least four lines, and each
+                // of the first three must hold at least one value.
                 lines[0] = lines[0].Substring(lines[0].IndexOf('|'));  //chop off beginning desriptor in top trace
                 lines[1] = lines[1].Substring(lines[1].IndexOf('|'));
                 lines[2] = lines[2].Substring(lines[2].IndexOf('|'));
@@ -684,6 +693,11 @@ namespace WPF_MA10
                     }
                 }
 
+                // The previous overlay's points are dropped, so the new one is drawn alone.
+                GValues4.Clear();
+                GValues5.Clear();
+                GValues6.Clear();
+
                 // The widest x range and y spread seen so far are kept, so the overlay never
                 // shrinks the limits set by the primary trace.
                 iniTraceDisplay2();
@@ -697,7 +711,7 @@ namespace WPF_MA10
 
         /// <summary>
         /// Only trace windows touch the trace lists, since live windows may never have them
-        /// assigned.
+        /// assigned. Live windows stop their timer, so a closed window stops plotting.
         /// </summary>
         private void GraphWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -707,6 +721,10 @@ namespace WPF_MA10
                 TraceTheoretical.Clear();
                 TraceEncoder.Clear();
                 TraceDAC.Clear();
+            }
+            else
+            {
+                updateGraph.Stop();
             }
         }
     }

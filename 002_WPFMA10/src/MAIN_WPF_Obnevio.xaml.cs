@@ -694,9 +694,10 @@ namespace WPF_MA10
         // returns -1, so "12" with caret 2 steps by 0.001.
         int power = delim - location;
         double dVal;
-        // On a failed parse TryParse leaves dVal at 0, so the wheel restarts the value from zero
-        // plus or minus one step.
-        if (Double.TryParse(tbMovTargPos1.Text, out dVal))
+        // The text is read first with the invariant culture it is written in below, then with
+        // the current culture that typed and loaded values use. When both fail dVal is 0, so
+        // the wheel restarts the value from zero plus or minus one step.
+        if (Double.TryParse(tbMovTargPos1.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbMovTargPos1.Text, out dVal))
         {
 
         }
@@ -727,7 +728,7 @@ namespace WPF_MA10
         int power = delim - location;
         double dVal;
 
-        if (Double.TryParse(tbMovTargPos2.Text, out dVal))
+        if (Double.TryParse(tbMovTargPos2.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbMovTargPos2.Text, out dVal))
         {
 
         }
@@ -756,7 +757,7 @@ namespace WPF_MA10
         int power = delim - location;
         double dVal;
 
-        if (Double.TryParse(tbMoveRPos.Text, out dVal))
+        if (Double.TryParse(tbMoveRPos.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbMoveRPos.Text, out dVal))
         {
 
         }
@@ -785,7 +786,7 @@ namespace WPF_MA10
         int power = delim - location;
         double dVal;
 
-        if (Double.TryParse(tbVEL.Text, out dVal))
+        if (Double.TryParse(tbVEL.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbVEL.Text, out dVal))
         {
 
         }
@@ -817,7 +818,7 @@ namespace WPF_MA10
         int power = delim - location;
         double dVal;
 
-        if (Double.TryParse(tbACC.Text, out dVal))
+        if (Double.TryParse(tbACC.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbACC.Text, out dVal))
         {
 
         }
@@ -847,7 +848,7 @@ namespace WPF_MA10
         int power = delim - location;
         double dVal;
 
-        if (Double.TryParse(tbDEC.Text, out dVal))
+        if (Double.TryParse(tbDEC.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out dVal) || Double.TryParse(tbDEC.Text, out dVal))
         {
 
         }

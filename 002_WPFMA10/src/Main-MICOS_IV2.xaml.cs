@@ -105,7 +105,7 @@ namespace WPF_MA10
                 bool isFirst = true;
 
                 //made aboslute 11 feb 2021
-                if (myController.ActiveStage.FirmwareVersion.Substring(0, 1) == "?" || (myController.ActiveStage.FirmwareVersion.Substring(0, 11) != "NanoDrive_E" && myController.ActiveStage.FirmwareVersion.Substring(0, 5) != "MMC-E"))
+                if (myController.ActiveStage.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!myController.ActiveStage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !myController.ActiveStage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
                 {
                     for (int i = 0; i < lines.Length; i++)
                     {
@@ -192,9 +192,9 @@ namespace WPF_MA10
                     try
                     {
                         MsgQue.Clear();
-                        // The firmware check can throw on a short version string. The catch still
-                        // lets the counter advance, so the refresh always ends.
-                        if (myController.ActiveStage.FirmwareVersion.Substring(0, 1) == "?" || (myController.ActiveStage.FirmwareVersion.Substring(0, 11) != "NanoDrive_E" && myController.ActiveStage.FirmwareVersion.Substring(0, 5) != "MMC-E"))
+                        // The catch lets the counter advance whatever goes wrong below, so the
+                        // refresh always ends.
+                        if (myController.ActiveStage.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!myController.ActiveStage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !myController.ActiveStage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
                         {
                             TransmitActiveStageCmd("LST" + rfrshnumber, false);
                         }
@@ -363,14 +363,15 @@ namespace WPF_MA10
             if (msg != null && tracing)
             {
                 // Each sample is delimited by '#'. The calculated, encoder and DAC values are
-                // taken from space-separated fields 2, 4 and 6.
+                // taken from space-separated fields 2, 4 and 6, so a sample needs seven fields. An
+                // unreadable value repeats the one before it, or is 0 in the first sample.
                 numbers = msg.Split('#');
                 for (int i = 0; i < numbers.Length; i++)
                 {
                     Console.WriteLine(numbers[i]);
                     String[] groups = numbers[i].Split(' ');
 
-                    if (groups.Length >= 6)
+                    if (groups.Length >= 7)
                     {
                         try
                         {
@@ -379,7 +380,7 @@ namespace WPF_MA10
                         catch (Exception ex)
                         {
                             Console.Write(ex.ToString());
-                            TraceCalcValues.Add(TraceCalcValues.Last());
+                            TraceCalcValues.Add(TraceCalcValues.LastOrDefault());
                         }
 
                         try
@@ -389,7 +390,7 @@ namespace WPF_MA10
                         catch (Exception ex)
                         {
                             Console.Write(ex.ToString());
-                            TraceEncValues.Add(TraceEncValues.Last());
+                            TraceEncValues.Add(TraceEncValues.LastOrDefault());
                         }
 
                         try
@@ -399,7 +400,7 @@ namespace WPF_MA10
                         catch (Exception ex)
                         {
                             Console.Write(ex.ToString());
-                            TraceDACValues.Add(TraceDACValues.Last());
+                            TraceDACValues.Add(TraceDACValues.LastOrDefault());
                         }
                     }
 
@@ -687,7 +688,7 @@ namespace WPF_MA10
                 }
 
                 //necessary so that motion tab can run mot command
-                if (z.FirmwareVersion.Substring(0, 1) == "?" || (z.FirmwareVersion.Substring(0, 11) != "NanoDrive_E" && z.FirmwareVersion.Substring(0, 5) != "MMC-E"))
+                if (z.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!z.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !z.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
                 {
                     TransmitActiveStageRequest("VEL", false);
                     TransmitActiveStageRequest("ACC", false);

@@ -961,25 +961,33 @@ namespace WPF_MA10
                     }
                     if (!settingsUploading && tab_name == "Program Creator")
                     {
-                        int axis_detect = int.Parse(myMsg.Axis);
-                        // This tab matches the longer prefix "NanoDrive_v", so Substring(1, 11)
-                        // needs at least 12 characters in msg. The int.Parse above and this
-                        // Substring run without a surrounding try/catch here.
-                        if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 11) == "NanoDrive_v")
+                        try
                         {
-                            mmc110_pgm_flag[axis_detect - 1] = 1;
-                            _nd_conf_flag = true;
+                            int axis_detect = int.Parse(myMsg.Axis);
+                            // This tab matches the longer prefix "NanoDrive_v", so Substring(1, 11)
+                            // needs at least 12 characters in msg. As in the Command tab, a reply
+                            // too short for it, or an axis that does not parse, is swallowed by
+                            // the catch below.
+                            if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 11) == "NanoDrive_v")
+                            {
+                                mmc110_pgm_flag[axis_detect - 1] = 1;
+                                _nd_conf_flag = true;
 
-                        }
-                        else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
-                        {
-                            mmc110_pgm_flag[axis_detect - 1] = 1;
-                            _nd_conf_flag = false;
+                            }
+                            else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
+                            {
+                                mmc110_pgm_flag[axis_detect - 1] = 1;
+                                _nd_conf_flag = false;
 
+                            }
+                            else
+                            {
+                                _nd_conf_flag = false;
+                            }
                         }
-                        else
+                        catch
                         {
-                            _nd_conf_flag = false;
+
                         }
                     }
                     if ((tab_name != "Command") && (tab_name != "Post-Post-System"))
@@ -1024,17 +1032,18 @@ namespace WPF_MA10
                     break;
                 case rxState.ParseMotorOn:
                     // flagClickD is checked before flagClickE. While either flag is set, the radio
-                    // buttons and btINI are left untouched until the exact expected reply arrives.
+                    // buttons and btINI are left untouched until the expected reply arrives, with
+                    // or without its '#' prefix.
                     if (flagClickD == true)
                     {
-                        if (msg == "0")
+                        if (msg.Replace("#", "") == "0")
                         {
                             flagClickD = false;
                         }
                     }
                     else if (flagClickE == true)
                     {
-                        if (msg == "1")
+                        if (msg.Replace("#", "") == "1")
                         {
                             flagClickE = false;
                         }
@@ -1042,8 +1051,7 @@ namespace WPF_MA10
                     else
                     {
                         // Here the motor-on flag is read from the second character of the reply,
-                        // so msg needs at least two characters. The checks above compare the whole
-                        // reply with "0" or "1".
+                        // so msg needs at least two characters.
                         if (msg.Substring(1, 1).Equals("1"))
                         {
                             Console.WriteLine("MotorOn is 1");

@@ -189,7 +189,7 @@ namespace WPF_MA10
         /// def is copied instead. A value longer than size is cut short, not reported as an error.
         /// </summary>
         [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, string retVal, int size, string filePath);
+        private static extern int GetPrivateProfileString(string section, string key, string def, System.Text.StringBuilder retVal, int size, string filePath);
 
 
         // timer to track if the hardware died on the loop

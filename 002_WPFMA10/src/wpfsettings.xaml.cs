@@ -95,9 +95,8 @@ namespace WPF_MA10
         /// </summary>
         private void cbUnlockAxisSelect_Checked(object sender, RoutedEventArgs e)
         {
-            // Every toggle clears this setting. Only Accept or Cancel writes the checkbox's final
-            // state.
-            WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal = false;
+            // A toggle leaves the saved setting alone. Only Accept writes the checkbox's final
+            // state, so Cancel or closing the window keeps the setting the dialog opened with.
             AxisIsEnabled = true;
             cbMaxScanLimit.IsEnabled = true;
         }
@@ -106,7 +105,6 @@ namespace WPF_MA10
         /// </summary>
         private void cbUnlockAxisSelect_Unchecked(object sender, RoutedEventArgs e)
         {
-            WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal = false;
             AxisIsEnabled = false;
             cbMaxScanLimit.IsEnabled = false;
         }
@@ -138,18 +136,8 @@ namespace WPF_MA10
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
+            // Cancel writes no setting, so a toggled checkbox is discarded.
             DialogResult = false;
-            // Cancel writes the same setting as Accept. Only DialogResult tells the caller which
-            // button closed the dialog.
-            if (cbUnlockAxisSelect.IsChecked == true)
-            {
-                WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal = true;
-            }
-            else
-            {
-                WPF_MA10.Properties.Settings.Default.DisplayAxisInTerminal = false;
-            }
-
         }
  
     }
