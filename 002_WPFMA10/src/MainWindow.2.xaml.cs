@@ -1026,7 +1026,7 @@ namespace WPF_MA10   //=========================================================
             {
                 // On serial, a trace reply is recognised by starting with "#1" and is parsed as
                 // one message.
-                if (tracing && msgIn[0] == '#' && msgIn[1] == '1')
+                if (tracing && msgIn.StartsWith("#1", StringComparison.Ordinal))
                 {
                     traceTimeout.Stop();
                     parseTraceData(msgIn);

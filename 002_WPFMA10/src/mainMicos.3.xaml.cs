@@ -46,10 +46,12 @@ namespace WPF_MA10
             {
                 TransmitActiveStageRequest("VER", false);
 
-                // The loop ends only once FirmwareVersion reads something other than "?". Each
-                // pass awaits TRACE_TIMEOUT ms, so the dispatcher keeps running and can process
-                // the VER reply queued just above.
-                while (stage.FirmwareVersion.ToString().Equals("?"))
+                // The loop ends once FirmwareVersion reads something other than "?", or after 100
+                // passes (at least a second) when no VER reply comes, so the tab still completes.
+                // Each pass awaits TRACE_TIMEOUT ms, so the dispatcher keeps running and can
+                // process the VER reply queued just above.
+                int polls = 0;
+                while (stage.FirmwareVersion.ToString().Equals("?") && polls++ < 100)
                 {
                     await Task.Delay(TRACE_TIMEOUT);
                 }
@@ -222,9 +224,8 @@ namespace WPF_MA10
                         for (int i = 0; i < cbCmdAxis.Items.Count; ++i)
                         {
                             // Substring(1, 7) skips the first character and takes the next seven,
-                            // so each name needs at least 8 characters. A shorter one throws, and
-                            // the empty catch below ends the branch before tab_parse_complete.
-                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + SATVI_names[i].ToString().Substring(1, 7))};
+                            // or all that is left of a shorter name.
+                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + SATVI_names[i].ToString().Substring(1, Math.Min(7, SATVI_names[i].ToString().Length - 1)))};
 
                             ContextMenu contextMenu = new ContextMenu();
 
@@ -269,16 +270,15 @@ namespace WPF_MA10
                         for (int i = 0; i < cbCmdAxis.Items.Count; ++i)
                         {
                             string tempname;
-                            // The 13-character comparison runs for every name, so even
-                            // non-Ethernet names need at least 14 characters. A shorter one throws
-                            // into the empty catch.
-                            if(SATVI_names[i].ToString().Substring(1, 13) == "NanoDrive_Eth")
+                            // The first character is skipped. An Ethernet name keeps 13
+                            // characters, any other name 9, or all that is left of a shorter one.
+                            if(SATVI_names[i].ToString().Length > 13 && SATVI_names[i].ToString().Substring(1, 13) == "NanoDrive_Eth")
                             {
                                 tempname = SATVI_names[i].ToString().Substring(1, 13);
                             }
                             else
                             {
-                                tempname = SATVI_names[i].ToString().Substring(1, 9);
+                                tempname = SATVI_names[i].ToString().Substring(1, Math.Min(9, SATVI_names[i].ToString().Length - 1));
                             }
                             TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + tempname)};
 
@@ -632,10 +632,9 @@ namespace WPF_MA10
                 tabbing = true;
                 Thread.Sleep(50);
 
-                // The "?" check comes first, so Substring never runs on the unread value.
-                // Substring(0, 5) and Substring(0, 11) throw on a shorter version string. If the
-                // first five characters are "MMC-E", the 11-character test is never evaluated.
-                if (stage.FirmwareVersion.ToString() != "?" && (stage.FirmwareVersion.Substring(0, 5) == "MMC-E" || stage.FirmwareVersion.Substring(0, 11) == "NanoDrive_E") )
+                // The "?" check comes first, so the unread value gets the full request set. If the
+                // version starts with "MMC-E", the NanoDrive_E test is never evaluated.
+                if (stage.FirmwareVersion.ToString() != "?" && (stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal) || stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal)) )
                 {
                     // For MMC-E and NanoDrive_E firmware only VER is requested.
                     TransmitActiveStageRequest("VER", false);
@@ -689,9 +688,9 @@ namespace WPF_MA10
                 {
                     TransmitActiveStageRequest("VER", false);
                     num_of_commands = 1;
-                    // With || the Substring is skipped when the version is still "?", so an
+                    // With || the prefix test is skipped when the version is still "?", so an
                     // unknown firmware gets the full request set.
-                    if (stage.FirmwareVersion.ToString() == "?" || stage.FirmwareVersion.Substring(0, 11) != "NanoDrive_E")
+                    if (stage.FirmwareVersion.ToString() == "?" || !stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("MTC", false);
                         TransmitActiveStageRequest("MPL", false);
@@ -713,7 +712,7 @@ namespace WPF_MA10
                     num_of_commands = 1;
                     // Every firmware other than MMC-E gets VER plus the eight polarity, encoder,
                     // limit and home queries, nine in total.
-                    if (stage.FirmwareVersion.ToString() == "?" || stage.FirmwareVersion.Substring(0, 5) != "MMC-E")
+                    if (stage.FirmwareVersion.ToString() == "?" || !stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("MPL", false);
                         TransmitActiveStageRequest("EPL", false);

@@ -99,6 +99,7 @@ namespace WPF_MA10
                     nameLabel.Text = "Current Axis Name: " + curItem;
                     nameLabel.Location = new System.Drawing.Point(0, 0);
                     nameLabel.ForeColor = System.Drawing.Color.White;
+                    nameLabel.AutoSize = true;
 
                     // Create a new TextBox to allow user input
                     System.Windows.Forms.TextBox newNameBox = new System.Windows.Forms.TextBox();
@@ -123,6 +124,7 @@ namespace WPF_MA10
                     cancelButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 
                     // Add controls to popup
+                    popup.Controls.Add(nameLabel);
                     popup.Controls.Add(newNameBox);
                     popup.Controls.Add(okButton);
                     popup.Controls.Add(cancelButton);
@@ -167,6 +169,9 @@ namespace WPF_MA10
                             }
                         }
                     }
+                    // The dialog and its font are released once the answer has been read.
+                    popup.Dispose();
+                    newNameBox.Font.Dispose();
                 }
             }
         }

@@ -182,10 +182,10 @@ using SELNOVIA.Controller.MMC100;
                 string cs2 = stage.FirmwareVersion.ToString().Substring(4, 2);
                 if (cs2 == "10")
                 {
-                    // The EDC card is added only for "10" firmware when at least one part passes
-                    // its own threshold. For example, 1.4.56 passes on firm3 and 2.0.0 passes on
-                    // firm1.
-                    if (firm1 > 1 || firm2 > 4 || firm3 > 55)
+                    // The EDC card is added only for "10" firmware newer than 1.4.55, compared
+                    // part by part from the major number down. For example, 1.4.56 and 2.0.0 pass
+                    // while 1.3.60 does not.
+                    if (firm1 > 1 || (firm1 == 1 && (firm2 > 4 || (firm2 == 4 && firm3 > 55))))
                     {
                         // EDC
                         this.lbCES_8_Top.Visibility = Visibility.Visible;
@@ -842,10 +842,10 @@ using SELNOVIA.Controller.MMC100;
             }
             catch (IndexOutOfRangeException)
             {
-                // An out-of-range axis index while storing the choice switches the display to
-                // angular instead. savestate is not written on this path.
-                Properties.Settings.Default.DisplayIsLinear = false;
-                Axis_display_units[cbCmdAxis.SelectedIndex] = "Angular";
+                // With no axis selected the display still switches to linear; savestate is not
+                // written on this path.
+                Properties.Settings.Default.DisplayIsLinear = true;
+                Axis_display_units[cbCmdAxis.SelectedIndex] = "Linear";
                 UpdateDisplaySteps();
             }
         }

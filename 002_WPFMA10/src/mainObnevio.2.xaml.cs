@@ -24,8 +24,8 @@ namespace WPF_MA10
     public partial class mainMicos : Window
     {
         /// <summary>
-        /// The per-axis units and savestate are indexed by the axis combo position. The catch sets
-        /// the display back to linear.
+        /// The per-axis units and savestate are indexed by the axis combo position. With no axis
+        /// selected the catch still switches the display to angular, without writing savestate.
         /// </summary>
         private void rbDSAngular_Click(object sender, System.EventArgs e)
 
@@ -40,8 +40,8 @@ namespace WPF_MA10
             }
             catch (IndexOutOfRangeException)
             {
-                Properties.Settings.Default.DisplayIsLinear = true;
-                Axis_display_units[cbCmdAxis.SelectedIndex] = "Linear";
+                Properties.Settings.Default.DisplayIsLinear = false;
+                Axis_display_units[cbCmdAxis.SelectedIndex] = "Angular";
                 UpdateDisplaySteps();
             }
         }
@@ -190,8 +190,8 @@ namespace WPF_MA10
             timer.Tick += (sender2, e2) =>
             {
                 settingsProgress.Minimum = 0;
-                settingsProgress.Maximum = 49;
-                progBarMsg.Content = String.Format("{0:0}",settingsProgress.Value/settingsProgress.Maximum*49) + "%";
+                settingsProgress.Maximum = piezo.Length;
+                progBarMsg.Content = String.Format("{0:0}",settingsProgress.Value/settingsProgress.Maximum*100) + "%";
                 settingsProgress.Value++;
                 TransmitActiveStageRequest(piezo[i]);
                 if (i == piezo.Length - 1)
@@ -512,17 +512,17 @@ namespace WPF_MA10
                         {
                             if (lines[i][0] != "*"[0] && lines[i][0] != 10 && lines[i][0] != 13)
                             {
-                                // Only the prefix length matters below. A line starting with a
-                                // digit loses one character, so "1VEL5" sends "VEL5". A line
-                                // starting with a letter loses as many characters as the active
-                                // axis has.
+                                // Only the prefix length matters below. A line starting with
+                                // digits loses all of them, so "1VEL5" sends "VEL5" and "12VEL5"
+                                // sends "VEL5". A line starting with a letter loses as many
+                                // characters as the active axis has.
                                 if (Char.IsLetter(lines[i][0]))
                                 {
                                     tempAxisNumber = "" + myController.ActiveStage.Axis;
                                 }
                                 else
                                 {
-                                    tempAxisNumber = lines[i][0] + "";
+                                    tempAxisNumber = Char.IsDigit(lines[i][0]) ? new string(lines[i].TakeWhile(Char.IsDigit).ToArray()) : lines[i][0] + "";
                                 }
 
                                 cmd = lines[i].Substring(tempAxisNumber.Length);
@@ -747,7 +747,7 @@ namespace WPF_MA10
                                     }
                                     else
                                     {
-                                        tempAxisNumber = lines[i][0] + "";
+                                        tempAxisNumber = Char.IsDigit(lines[i][0]) ? new string(lines[i].TakeWhile(Char.IsDigit).ToArray()) : lines[i][0] + "";
                                     }
 
                                     cmd = lines[i].Substring(tempAxisNumber.Length);
@@ -795,9 +795,8 @@ namespace WPF_MA10
 
         /// <summary>
         /// This is the second pass of verification. It re-reads the file, one line per 50 ms tick,
-        /// and compares each data line with the entry of settings_responses at the same index as
-        /// the line. The last tick reports the counts and restores the timers and the axis
-        /// selector.
+        /// and compares each data line with the entry of settings_responses for that data line.
+        /// The last tick reports the counts and restores the timers and the axis selector.
         /// </summary>
         private void finishVerify()
         {
@@ -903,7 +902,7 @@ namespace WPF_MA10
                                 }
                                 else
                                 {
-                                    tempAxisNumber = lines[i][0] + "";
+                                    tempAxisNumber = Char.IsDigit(lines[i][0]) ? new string(lines[i].TakeWhile(Char.IsDigit).ToArray()) : lines[i][0] + "";
                                 }
 
                                 cmd = lines[i].Substring(tempAxisNumber.Length);
@@ -925,10 +924,12 @@ namespace WPF_MA10
                                 if (cmd != "")
                                 {
                                     // The file command is compared with the reply's first
-                                    // cmd.Length characters. The reply must be at least that long,
-                                    // or Substring throws. Lines past the end of
-                                    // settings_responses count neither right nor wrong.
-                                    if (i< settings_responses.Count && !String.Equals(cmd, settings_responses[i].Substring(0,cmd.Length), StringComparison.OrdinalIgnoreCase))
+                                    // cmd.Length characters. Replies come one per data line sent,
+                                    // so the reply is picked by cmd_count, the number of data
+                                    // lines before this one, not by the file line. The reply must
+                                    // be at least that long, or Substring throws. Lines past the
+                                    // end of settings_responses count neither right nor wrong.
+                                    if (cmd_count < settings_responses.Count && !String.Equals(cmd, settings_responses[cmd_count].Substring(0,cmd.Length), StringComparison.OrdinalIgnoreCase))
                                     {
                                         // A differing IN0 to IN3 line is ignored rather than
                                         // counted as a wrong command.
@@ -946,12 +947,12 @@ namespace WPF_MA10
                                     }
                                     else
                                     {
-                                        if (i < settings_responses.Count)
+                                        if (cmd_count < settings_responses.Count)
                                         {
                                             // This is reached only when the case-insensitive check
                                             // passed, so this exact comparison sets apart replies
                                             // that differ only in letter case.
-                                            if (cmd == settings_responses[i].Substring(0, cmd.Length))
+                                            if (cmd == settings_responses[cmd_count].Substring(0, cmd.Length))
                                             {
                                                 num_right++;
                                             }
@@ -1115,6 +1116,8 @@ namespace WPF_MA10
 
                 if ((pgmListBox.SelectedIndex == -1) || String.IsNullOrWhiteSpace(new TextRange(PGM_TextBox.Document.ContentStart, PGM_TextBox.Document.ContentEnd).Text.Trim()))
                 {
+                    // Nothing to send: the polling stopped above starts again.
+                    resumeAllTimers();
                 }
                 else
                 {
@@ -1135,9 +1138,8 @@ namespace WPF_MA10
                     }
                     programCMDS.AddRange(allCmds);
                     // MMC-110 and "N" firmware take the END line with a '%' prefix, matching the
-                    // prefixed program lines. The version string needs at least seven characters
-                    // here.
-                    if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                    // prefixed program lines.
+                    if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
                         programCMDS.Add("%" + myController.ActiveStage.Axis + "END");
 
 
@@ -1156,14 +1158,14 @@ namespace WPF_MA10
                         // with no program number.
                         if (loop_program.IsChecked == true)
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.Items.Count.ToString() + ",0");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL0");
                         }
                         else
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.Items.Count.ToString() + ",1");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL1");
@@ -1183,14 +1185,14 @@ namespace WPF_MA10
                         }
                         if (loop_program.IsChecked == true)
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.SelectedIndex.ToString() + ",0");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL0");
                         }
                         else
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.SelectedIndex.ToString() + ",1");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL1");
@@ -1358,7 +1360,7 @@ namespace WPF_MA10
                     }
                     cmdsReg[i] = cmdsReg[i].TrimEnd('\r', '\n');
                     // Add percent sign prefix for certain controllers
-                    if ((myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N") && returnWithSemis)
+                    if ((myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal)) && returnWithSemis)
                     {
                         cmdsReg[i] = "%" + cmdsReg[i];
                     }
@@ -1376,7 +1378,7 @@ namespace WPF_MA10
             }
 
             // Some controllers don't accept semicolon
-            if (returnWithSemis && (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 7) == "MMC-110" || myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N"))
+            if (returnWithSemis && (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal)))
             {
                 for (int i = 0; i < ret.Count; i++)
                 {

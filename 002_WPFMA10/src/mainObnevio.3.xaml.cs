@@ -114,9 +114,8 @@ namespace WPF_MA10
                 TransmitCommand("0LCK23982");
                 if (firmware_name.ToString().Substring(0, 1) == "N")
                 {
-                    // This needs 11 characters in the raw version string; a shorter name starting
-                    // with N throws into the catch block.
-                    if (tstage.FirmwareVersion.ToString().Substring(0, 11) == "NanoDrive_E")
+                    // This tests the raw version string, underscore included.
+                    if (tstage.FirmwareVersion.ToString().StartsWith("NanoDrive_E", StringComparison.Ordinal))
                     {
                         num_of_commands = 1;
                         TransmitActiveStageRequest("VER", true);
@@ -142,7 +141,8 @@ namespace WPF_MA10
                             // cbMTC is zero-based and MotorControlMethod one-based, so index 0
                             // matches method 1. A method of 0, or no selection, skips the MTC
                             // send. With the motor on, the send happens when selection and stage
-                            // differ; with it off, when they match.
+                            // differ; with it off, when they match. The method is not changed
+                            // while the motor is on.
                             if (tstage.MotorControlMethod != 0 && cbMTC.SelectedIndex > -1)
                             {
                                 if (cbMTC.SelectedIndex + 1 != tstage.MotorControlMethod)
@@ -153,12 +153,11 @@ namespace WPF_MA10
                                     // fail.
                                     if (axis_change_flag == false)
                                     {
-                                        // The command carries the stage's current method, and only
-                                        // afterwards is the cached method replaced by the combo
-                                        // box choice.
+                                        // The command carries the stage's current method, and the
+                                        // cached method keeps it too; the combo box is set from it
+                                        // again when the tab is parsed.
                                         TransmitActiveStageCmd("MTC", tstage.MotorControlMethod.ToString());
                                         num_of_commands = num_of_commands + 1;
-                                        tstage.MotorControlMethod = cbMTC.SelectedIndex + 1;
                                     }
                                     else
                                     {
@@ -392,9 +391,8 @@ namespace WPF_MA10
                 // this test and the 1xx and 2xx tests without matching.
                 if (firmware_name.ToString().Substring(4, 1) == "E")
                 {
-                    // This also needs 12 characters. The hyphen stays in firmware_name, since only
-                    // underscores are removed.
-                    if (firmware_name.ToString().Substring(0, 12) == "MMC-ETHERNET")
+                    // The hyphen stays in firmware_name, since only underscores are removed.
+                    if (firmware_name.ToString().StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("VER");
                         num_of_commands = 1;
@@ -421,11 +419,10 @@ namespace WPF_MA10
                     tab_name = "Post-Configuration_1xx";
                     if (firmware_name.ToString().Substring(4, 2) == "10")
                     {
-                        // The encoder and hard-stop fields stay hidden only when both major <= 1
-                        // and minor <= 4, and the patch is 55 or less. 1.4.55 hides them, while
-                        // 1.4.56 and 1.5.0 show them. Each number is compared on its own, so
-                        // 0.9.10 shows them but 0.3.10 hides them.
-                        if (!(firmware_index1 <= 1 && firmware_index2 <= 4) || firmware_index3 > 55)
+                        // The encoder and hard-stop fields are shown only for firmware newer than
+                        // 1.4.55, compared part by part from the major number down. 1.4.55 and
+                        // 1.3.60 hide them, while 1.4.56 and 1.5.0 show them.
+                        if (firmware_index1 > 1 || (firmware_index1 == 1 && (firmware_index2 > 4 || (firmware_index2 == 4 && firmware_index3 > 55))))
                         {
                             lbCES_8_Top.Visibility = Visibility.Visible;
                             recCES_8.Visibility = Visibility.Visible;
@@ -624,7 +621,7 @@ namespace WPF_MA10
                 // used in postConfiguration.
                 if (firmware.ToString().Substring(4, 1) == "E")
                 {
-                    if (firmware.ToString().Substring(0, 12) == "MMC-ETHERNET")
+                    if (firmware.ToString().StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("VER");
                         num_of_commands = 1;

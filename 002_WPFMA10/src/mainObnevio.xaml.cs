@@ -81,10 +81,10 @@ namespace WPF_MA10
             }
             else
             {
-                // With the motor on, MTC is still transmitted, but the local method is not
-                // updated. The combobox reverts to the stored method, so the view shows the last
-                // accepted value.
-                TransmitActiveStageCmd("MTC", selectedItem.ToString(), false);
+                // With the motor on, the method the stage already holds is sent again instead of
+                // the new choice, as cbPWM_DropDownClosed does, and the local method is not
+                // updated. The combobox reverts to the stored method, so stage and view agree.
+                TransmitActiveStageCmd("MTC", myController.ActiveStage.MotorControlMethod.ToString(), false);
                 cbMTC.SelectedIndex = myController.ActiveStage.MotorControlMethod - 1;
             }
         }
@@ -330,7 +330,7 @@ namespace WPF_MA10
                                 {
                                     if (myController.ActiveStage.FirmwareVersion != null)
                                     {
-                                        if (myController.ActiveStage.FirmwareVersion.Substring(0, 7) == "MMC-110")
+                                        if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal))
                                         {
                                             tbVMX_1.Focusable = true;
                                             tbVMX_1.IsHitTestVisible = true;
@@ -342,7 +342,7 @@ namespace WPF_MA10
                                         // A version starting with "N" also opens FSR_25 and
                                         // TEC_121 here. Those two are opened again below whatever
                                         // the mode is.
-                                        if (myController.ActiveStage.FirmwareVersion.Substring(0, 1) == "N")    // Nanodrive
+                                        if (myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))    // Nanodrive
                                         {
                                             tbVMX_1.Focusable = true;
                                             tbVMX_1.IsHitTestVisible = true;
@@ -515,6 +515,9 @@ namespace WPF_MA10
 
                     }
                 }
+                // The dialog and its font are released once the loop is left.
+                newF.Dispose();
+                tb.Font.Dispose();
             }
         }
 
