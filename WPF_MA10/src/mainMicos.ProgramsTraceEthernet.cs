@@ -29,7 +29,7 @@ namespace WPF_MA10
     {
         private void pgmListBox_DropDownClosed(object sender, EventArgs e)
         {
-            if (myController.OpMode == opStates.Tracterate)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 // Axes are numbered from 1, so Axis - 1 indexes mmc110_pgm_flag. A set flag
                 // selects '#'-delimited parsing.
@@ -130,7 +130,7 @@ namespace WPF_MA10
         private void rfrsh_pgms_Click(object sender, RoutedEventArgs e)
         {
 
-            if (myController.OpMode == opStates.Tracterate)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 refresh_action();
 
@@ -273,7 +273,7 @@ namespace WPF_MA10
         }
         private void Trace_Click(object sender, RoutedEventArgs e)
         {
-            if (myController.OpMode == opStates.Tracterate)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 {
                     this.Tracer.Content = "Execute Move to complete trace";
@@ -301,7 +301,7 @@ namespace WPF_MA10
         {
             // The binary string equals "100000" only when the status byte is exactly 32. Any other
             // value lets the download start.
-            if (myController.OpMode == opStates.Tracterate && Convert.ToString(myController.ActiveStage.SystemStatusByte, 2) != "100000")
+            if (myController.OpMode == opStates.ACTIVE && Convert.ToString(myController.ActiveStage.SystemStatusByte, 2) != "100000")
             {
                 // Periodic queries are stopped during the download; every exit path must call
                 // resumeAllTimers.
@@ -643,7 +643,7 @@ namespace WPF_MA10
         private void tabMotion_Clicked()
         {
             tab_name = "Motion";
-            if (myController.OpMode == opStates.Tracterate)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 mcMMC101 z = myController.ActiveStage;
                 TransmitActiveStageRequest("VER", false);

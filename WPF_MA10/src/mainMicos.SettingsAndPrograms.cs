@@ -59,7 +59,7 @@ namespace WPF_MA10
                 tmrMotionTestProgram.IsEnabled = false;
 
                 tmrMotionLoopProgram.IsEnabled = false;
-                // Unknown makes every handler guarded by opStates.Configured do nothing until the
+                // Unknown makes every handler guarded by opStates.ACTIVE do nothing until the
                 // controller is configured again.
                 myController.OpMode = opStates.Unknown;
                 // tmrQuerySystem may not exist yet, hence the null check.
@@ -79,7 +79,7 @@ namespace WPF_MA10
 
         private void Hom_Click(object sender, RoutedEventArgs e)
         {
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 TransmitActiveStageCmd("HOM");
             }
@@ -87,7 +87,7 @@ namespace WPF_MA10
 
         private void MLN_CLick(object sender, RoutedEventArgs e)
         {
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 TransmitActiveStageCmd("MLN");
             }
@@ -95,7 +95,7 @@ namespace WPF_MA10
 
         private void MLP_Click(object sender, RoutedEventArgs e)
         {
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 TransmitActiveStageCmd("MLP");
             }
@@ -111,7 +111,7 @@ namespace WPF_MA10
         {
             var mcMMC101 = myController.ActiveStage;
 
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 MsgQue.Clear();
                 TransmitActiveStageCmd("INI");
@@ -249,7 +249,7 @@ namespace WPF_MA10
 
 
 
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                
 
@@ -444,7 +444,7 @@ namespace WPF_MA10
             string cmd = "";
             int i = 0;
 
-            if (custom_settings_file_selected && myController.OpMode == opStates.Configured)
+            if (custom_settings_file_selected && myController.OpMode == opStates.ACTIVE)
             {
                
 
@@ -598,7 +598,7 @@ namespace WPF_MA10
             int x = 0;
             int j = 0;
 
-            if (custom_settings_file_selected && myController.OpMode == opStates.Configured)
+            if (custom_settings_file_selected && myController.OpMode == opStates.ACTIVE)
             {
                 
 
@@ -821,7 +821,7 @@ namespace WPF_MA10
             string cmd = "";
             int i = 0;
 
-            if (custom_settings_file_selected && myController.OpMode == opStates.Configured)
+            if (custom_settings_file_selected && myController.OpMode == opStates.ACTIVE)
             {
               
                 stopAllTimers();
@@ -1105,7 +1105,7 @@ namespace WPF_MA10
         private void sendPgmtoController_Click(object sender, RoutedEventArgs e)
         {
 
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 stopAllTimers();
                 //Clearing to make sure there isn't extra stuff
@@ -1227,7 +1227,7 @@ namespace WPF_MA10
         private void run_pgm_Click(object sender, RoutedEventArgs e)
         {
             
-            if (myController.OpMode == opStates.Configured)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 if (firstRun)
                 {
@@ -1271,7 +1271,7 @@ namespace WPF_MA10
         
             // Index 0 is the new-program slot, so only stored programs, numbered from 1 up, can be
             // run.
-            if (myController.OpMode == opStates.Configured && pgmListBox.SelectedIndex > 0)
+            if (myController.OpMode == opStates.ACTIVE && pgmListBox.SelectedIndex > 0)
             {
                 TransmitActiveStageCmd("EXC" + pgmListBox.SelectedIndex);
 
@@ -1285,7 +1285,7 @@ namespace WPF_MA10
 
             // Commands get an axis prefix only while the controller is configured. Otherwise the
             // bare command is appended.
-            if ((myController.OpMode == opStates.Configured))
+            if ((myController.OpMode == opStates.ACTIVE))
                 myCommandAxis = myController.ActiveStage.Axis.ToString();
 
             // A line break is added only between commands, never before the first one.
@@ -1406,7 +1406,7 @@ namespace WPF_MA10
         private void delete_pgm_Click(object sender, RoutedEventArgs e)
         {
 
-            if (myController.OpMode == opStates.Configured && pgmListBox.SelectedIndex > 0)
+            if (myController.OpMode == opStates.ACTIVE && pgmListBox.SelectedIndex > 0)
             {
                 TransmitActiveStageCmd("ERA", pgmListBox.SelectedIndex.ToString());
                 // currentPrograms has no entry for the new-program slot, so list entry n maps to

@@ -587,7 +587,7 @@ namespace WPF_MA10
             mcMMC101 stage = myController.ActiveStage;
             tab_name = "Program Creator";
 
-            if (myController.OpMode == opStates.Connected)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 lock_tab_header();
                 stopAllTimers();
@@ -624,7 +624,7 @@ namespace WPF_MA10
             catch { }
             stopAllTimers();
 
-            if (myController.OpMode == opStates.Connected)
+            if (myController.OpMode == opStates.ACTIVE)
             {
 
                 lock_tab_header();
@@ -674,7 +674,7 @@ namespace WPF_MA10
 
             tab_name = "Configuration";
 
-            if (myController.OpMode == opStates.Connected)
+            if (myController.OpMode == opStates.ACTIVE)
             {
                 lock_tab_header();
                 stopAllTimers();

@@ -252,7 +252,7 @@ namespace WPF_MA10
 
     private void btnCmdRead_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         if (actCmd != null)
         {
@@ -550,7 +550,7 @@ namespace WPF_MA10
 
     private void btMotionStop_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         // Stop is followed at once by a status request so the display reflects the halted stage.
         TransmitActiveStageCmd("EST", false);
@@ -560,7 +560,7 @@ namespace WPF_MA10
 
     private void btnMoveTargetPos1_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         TransmitActiveStageCmd("MVA", tbMovTargPos1.Text);
         // After a move the status is requested and rapid position polling starts, so the position
@@ -572,7 +572,7 @@ namespace WPF_MA10
 
     private void btnMoveTargetPos2_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         TransmitActiveStageCmd("MVA", tbMovTargPos2.Text);
         TransmitActiveStageRequest("STA");
@@ -612,7 +612,7 @@ namespace WPF_MA10
 
     private void btnMovePosRPos_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         try
         {
@@ -629,7 +629,7 @@ namespace WPF_MA10
 
     private void btnMoveNegRPos_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         try
         {
@@ -660,7 +660,7 @@ namespace WPF_MA10
 
     private void btnSetZero_Click(object sender, RoutedEventArgs e)
     {
-      if (myController.OpMode == opStates.SYSTEM_RUNNING)
+      if (myController.OpMode == opStates.ACTIVE)
       {
         // Zeroing also starts rapid polling so the new origin shows at once.
         TransmitActiveStageCmd("ZRO");

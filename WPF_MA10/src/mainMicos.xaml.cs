@@ -810,7 +810,7 @@ namespace WPF_MA10
                 // before it is painted. Error text is prepended, so the newest error appears on
                 // top.
                 myController.decodeStageResponse(msg);
-                if (myController.State == rxState.Error)
+                if (myController.State == rxState.ERR)
                     tbSystemErrors.Text = myController.ActiveStage.PaintTerminal(msg) + tbSystemErrors.Text;
                 strToDisplay = myController.ActiveStage.PaintTerminal(terseCmd.ToString());
 
@@ -836,7 +836,7 @@ namespace WPF_MA10
             // matching specific flag are both set and State agrees. Then both flags are cleared.
             if (flagCommand && (flagCommandM || flagCommandP || flagCommandS || commandVER))
             {
-                if (flagCommandM && myController.State == rxState.ParseMotorOn)
+                if (flagCommandM && myController.State == rxState.MOT)
                 {
                     // Motor-on and status replies are accepted only without a comma, and position
                     // replies only with one. That is how a pending command tells its own reply
@@ -852,7 +852,7 @@ namespace WPF_MA10
 
                     }
                 }
-                if (flagCommandP && myController.State == rxState.ParsePosition)
+                if (flagCommandP && myController.State == rxState.POS)
                 {
                     if (msg.Contains(",") && !msg.Equals(null))
                     {
@@ -862,7 +862,7 @@ namespace WPF_MA10
                         flagCommand = false;
                     }
                 }
-                if (flagCommandS && myController.State == rxState.ParseSystemStatus)
+                if (flagCommandS && myController.State == rxState.STA)
                 {
                     if (!msg.Contains(",") && !msg.Equals(null))
                     {
@@ -874,7 +874,7 @@ namespace WPF_MA10
                 }
 
                 // A pending VER reply goes to the console, not the terminal.
-                if(commandVER && myController.State == rxState.ParseVersion)
+                if(commandVER && myController.State == rxState.VER)
                 {
                     Console.WriteLine("commandflag : {0}", msg);
                     commandVER = false;
@@ -884,12 +884,12 @@ namespace WPF_MA10
 
             else
             {
-                if (myController.State == rxState.ParseSystemStatus)
+                if (myController.State == rxState.STA)
                 {
                     if (Properties.Settings.Default.DisplaySystemStatusInTerminal)
                         tbTermRaw.AppendText("<- " + msg + "\r\n");//Response Status
                 }
-                else if (myController.State == rxState.ParseMotorOn)
+                else if (myController.State == rxState.MOT)
                 {
                     if (Properties.Settings.Default.DisplayMotorOnInTerminal)
                         tbTermRaw.AppendText("<- " + msg + "\r\n");//Response flag
@@ -899,7 +899,7 @@ namespace WPF_MA10
                         this.fillCommandMessage(msg);
 
                 }
-                else if (myController.State == rxState.ParsePosition)
+                else if (myController.State == rxState.POS)
                 {
                     if (Properties.Settings.Default.DisplayPositionInTerminal)
                         tbTermRaw.AppendText("<- " + msg + "\r\n");
@@ -1018,7 +1018,7 @@ namespace WPF_MA10
             // it keys only on myController.State.
             switch (myController.State)
             {
-                case rxState.ParseSystemStatus:
+                case rxState.STA:
                     if (homeActive)
                     {
                         homeActive = false;
@@ -1030,7 +1030,7 @@ namespace WPF_MA10
                     // Every status reply resets CommACKNAK to 0.
                     this.CommACKNAK = 0;
                     break;
-                case rxState.ParseMotorOn:
+                case rxState.MOT:
                     // flagClickD is checked before flagClickE. While either flag is set, the radio
                     // buttons and btINI are left untouched until the expected reply arrives, with
                     // or without its '#' prefix.
@@ -1080,7 +1080,7 @@ namespace WPF_MA10
                     }
 
                     break;
-                case rxState.ParsePosition:
+                case rxState.POS:
 
 
                     // While tracing, position replies do not update the text boxes or the graph.

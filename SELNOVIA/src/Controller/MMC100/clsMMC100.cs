@@ -879,7 +879,6 @@ namespace SELNOVIA.Controller.MMC100
     public enum opMode { NORMAL, DISCOVERY }
 
     // Command a reply answers, one value per 3-letter code of setState; NXX is an unknown code.
-    // The program reads some states under descriptive names, which carry the same values.
     public enum rxState
     {
         ACC, AMX, ANR, CER, DAT, DBD, DEC, EAD, ENC, END,
@@ -889,16 +888,14 @@ namespace SELNOVIA.Controller.MMC100
         TLP, TRA, VEL, VER, VMX, WST, WSY, WTM, ZRO, ZZZ,
         LPL, LDR, LCG, HCG, HSC, EDC, TEC, WFO, CVL, EFF,
         MCM, MCS, MCR, UST, FSR, LSP, EMF, LRB, MFE, MTC,
-        MTP, MTV, PWM, INI, WFA, EDV, NXX,
-        ParsePosition = POS, ParseMotorOn = MOT, ParseSystemStatus = STA, ParseVersion = VER, Error = ERR
+        MTP, MTV, PWM, INI, WFA, EDV, NXX
     }
 
     // State of the controller: discovery sets IDLE, DISCOVERY, QUERY, then ACTIVE (or INACTIVE
-    // when no axis answered). The program reads the discovered-and-running state under several names.
+    // when no axis answered).
     public enum opStates
     {
-        IDLE, DISCOVERY, QUERY, INACTIVE, ACTIVE, CONFIG, NeedsDiscovery, Unknown, SYSTEM_INITIALIZATION,
-        Configured = ACTIVE, Connected = ACTIVE, Tracterate = ACTIVE, SYSTEM_RUNNING = ACTIVE
+        IDLE, DISCOVERY, QUERY, INACTIVE, ACTIVE, CONFIG, NeedsDiscovery, Unknown, SYSTEM_INITIALIZATION
     }
     #endregion
 }
