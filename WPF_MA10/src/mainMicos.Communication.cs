@@ -1095,7 +1095,7 @@ namespace WPF_MA10   //=========================================================
                 myController.Stages.Clear();
                 tvDevices.Items.Clear();
 
-                SATVI_flag = true;
+                axisVersionQueryPending = true;
             }
 
             BrushConverter bc = new BrushConverter();

@@ -227,15 +227,15 @@ namespace WPF_MA10
 
         // This variable is to signal that the axes have been expanded at least once prior
         private int[] ThisIsNewAxis;
-        private int[] SystemAxesTreeViewItem;
-        private string[] SATVI_names;
+        private int[] axisVersionPending;
+        private string[] axisVersionNames;
 
         // This array pertains to the names of the axis in the treeview in the System Tab
         private string[] renames;
 
         // This variable will contain the selected axis from the COMBO BOX in the SetupTab
 
-        private int SATVI_axis;
+        private int versionQueryAxis;
 
     }
 }

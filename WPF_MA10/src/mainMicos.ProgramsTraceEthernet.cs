@@ -467,7 +467,7 @@ namespace WPF_MA10
                         myController.ClearStages(AxisVals);
                         myController.Stages.Clear();
                         tvDevices.Items.Clear();
-                        SATVI_flag = true;
+                        axisVersionQueryPending = true;
                     }
                     bool connectionmade = myPort.IP_OPEN(IP_Input);
                     UpdateIPLabels(connectionmade);
@@ -523,7 +523,7 @@ namespace WPF_MA10
                     myController.ClearStages(AxisVals);
                     myController.Stages.Clear();
                     tvDevices.Items.Clear();
-                    SATVI_flag = true;
+                    axisVersionQueryPending = true;
                     updateByteStatus(0);
                 }
 

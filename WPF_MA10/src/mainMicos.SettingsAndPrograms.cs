@@ -72,7 +72,7 @@ namespace WPF_MA10
                 myController.Stages.Clear();
                 tvDevices.Items.Clear();
 
-                SATVI_flag = false;
+                axisVersionQueryPending = false;
                 iniTmrQuerySystem();
             }
         }

@@ -77,20 +77,20 @@ namespace WPF_MA10
                     // These arrays are recreated on every successful populate, so per-axis flags
                     // and names from an earlier stage are discarded and reset in the loop below.
                     ThisIsNewAxis = new int[cbCmdAxis.Items.Count];
-                    SystemAxesTreeViewItem = new int[cbCmdAxis.Items.Count + 1]; // One extra slot so the index can follow the axis numbering
-                    SATVI_names = new string[cbCmdAxis.Items.Count];
+                    axisVersionPending = new int[cbCmdAxis.Items.Count + 1]; // One extra slot so the index can follow the axis numbering
+                    axisVersionNames = new string[cbCmdAxis.Items.Count];
 
                     for (int x = 0; x < cbCmdAxis.Items.Count; x++)
                     {
 
                         //Initialize arrays
                         ThisIsNewAxis[x] = 1;
-                        SystemAxesTreeViewItem[x] = 1;
+                        axisVersionPending[x] = 1;
                         // This writes one slot past x, so the last pass reaches index Count. With
                         // 3 axes, indices 0 through 3 are all set to 1. Sizing the array to Count
                         // instead of Count + 1 would throw on the final iteration.
-                        SystemAxesTreeViewItem[x + 1] = 1;
-                        SATVI_names[x] = null;
+                        axisVersionPending[x + 1] = 1;
+                        axisVersionNames[x] = null;
 
 
                         //Assign names to Axis Display Units

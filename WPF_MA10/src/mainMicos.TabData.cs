@@ -177,9 +177,9 @@ namespace WPF_MA10
                         ThisIsNewAxis[axis_number] = 0;
                     }
                 }
-                  // The device tree is rebuilt only when SystemAxesTreeViewItem[0] is 1. Otherwise
+                  // The device tree is rebuilt only when axisVersionPending[0] is 1. Otherwise
                   // the chain ends here and tab_name is set back to "System".
-                  if (SystemAxesTreeViewItem[0] == 1)
+                  if (axisVersionPending[0] == 1)
                   {
                     postpostSystem();
                   }
@@ -198,9 +198,9 @@ namespace WPF_MA10
                 
                     string fmVer = stage.FirmwareVersion;
 
-                    // While SATVI_flag is true, this calls postpostSystem again and returns
+                    // While axisVersionQueryPending is true, this calls postpostSystem again and returns
                     // without completing the tab.
-                    if(SATVI_flag == true)
+                    if(axisVersionQueryPending == true)
                     {
                         postpostSystem();
                         return;
@@ -209,7 +209,7 @@ namespace WPF_MA10
                     // The tree header depends on the first firmware character: "M" builds an MMC
                     // tree and "N" a NanoDrive tree. Any other character rebuilds nothing and does
                     // not call tab_parse_complete.
-                    if (SATVI_flag == false && fmVer.ToString().Substring(0, 1) == "M") //MMC
+                    if (axisVersionQueryPending == false && fmVer.ToString().Substring(0, 1) == "M") //MMC
                     {
                         tvDevices.Items.Clear();
                         
@@ -219,13 +219,13 @@ namespace WPF_MA10
                             IsExpanded = true
                         };
 
-                        // The loop runs over the combobox entries, so AxisVals and SATVI_names
+                        // The loop runs over the combobox entries, so AxisVals and axisVersionNames
                         // must each hold at least cbCmdAxis.Items.Count items.
                         for (int i = 0; i < cbCmdAxis.Items.Count; ++i)
                         {
                             // Substring(1, 7) skips the first character and takes the next seven,
                             // or all that is left of a shorter name.
-                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + SATVI_names[i].ToString().Substring(1, Math.Min(7, SATVI_names[i].ToString().Length - 1)))};
+                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + axisVersionNames[i].ToString().Substring(1, Math.Min(7, axisVersionNames[i].ToString().Length - 1)))};
 
                             ContextMenu contextMenu = new ContextMenu();
 
@@ -257,7 +257,7 @@ namespace WPF_MA10
                         tab_parse_complete();
                 
                     }
-                    else if (SATVI_flag == false && fmVer.ToString().Substring(0, 1) == "N") //NanoDrive
+                    else if (axisVersionQueryPending == false && fmVer.ToString().Substring(0, 1) == "N") //NanoDrive
                     {
                         tvDevices.Items.Clear();
 
@@ -272,13 +272,13 @@ namespace WPF_MA10
                             string tempname;
                             // The first character is skipped. An Ethernet name keeps 13
                             // characters, any other name 9, or all that is left of a shorter one.
-                            if(SATVI_names[i].ToString().Length > 13 && SATVI_names[i].ToString().Substring(1, 13) == "NanoDrive_Eth")
+                            if(axisVersionNames[i].ToString().Length > 13 && axisVersionNames[i].ToString().Substring(1, 13) == "NanoDrive_Eth")
                             {
-                                tempname = SATVI_names[i].ToString().Substring(1, 13);
+                                tempname = axisVersionNames[i].ToString().Substring(1, 13);
                             }
                             else
                             {
-                                tempname = SATVI_names[i].ToString().Substring(1, Math.Min(9, SATVI_names[i].ToString().Length - 1));
+                                tempname = axisVersionNames[i].ToString().Substring(1, Math.Min(9, axisVersionNames[i].ToString().Length - 1));
                             }
                             TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + tempname)};
 

@@ -677,28 +677,28 @@ namespace WPF_MA10
         {
             mcMMC101 tstage = myController.ActiveStage;
             lock_tab_header();
-            // Timers stopped here resume only in the else branch below; while SATVI_flag is set
+            // Timers stopped here resume only in the else branch below; while axisVersionQueryPending is set
             // they stay stopped.
             stopAllTimers();
             MsgQue.Clear();
             tabbing = true;
             Thread.Sleep(50);
-            if (SATVI_flag == true)
+            if (axisVersionQueryPending == true)
             {
                 Console.WriteLine("egg");
-                // One flagged axis is handled per call. The first SystemAxesTreeViewItem entry
+                // One flagged axis is handled per call. The first axisVersionPending entry
                 // equal to 1 gets "<index>VER?", e.g. "2VER?" for axis 2; it is then reset to 0
                 // and the method returns.
                 int i = 0;
-                // The loop runs over indices 0 through Items.Count, so SystemAxesTreeViewItem
+                // The loop runs over indices 0 through Items.Count, so axisVersionPending
                 // needs Items.Count + 1 entries.
                 for (; i <= cbCmdAxis.Items.Count; i++)
                 {
-                    if (SystemAxesTreeViewItem[i] == 1)
+                    if (axisVersionPending[i] == 1)
                     {
-                        SATVI_axis = i;
+                        versionQueryAxis = i;
                         TransmitCommand(i + "VER?");
-                        SystemAxesTreeViewItem[i] = 0;
+                        axisVersionPending[i] = 0;
                         num_of_commands = 1;
                         tab_name = "Post-Post-System";
                         // Axis 0 sends its query without starting a timer.
@@ -718,7 +718,7 @@ namespace WPF_MA10
                 // cleared and the collected data parsed.
                 if (i == cbCmdAxis.Items.Count + 1)
                 {
-                    SATVI_flag = false;
+                    axisVersionQueryPending = false;
                     parseTabData();
                 }
             }

@@ -72,7 +72,7 @@ namespace WPF_MA10
         myController.ClearStages(AxisVals);
         myController.Stages.Clear();
         tvDevices.Items.Clear();
-        SATVI_flag = true;
+        axisVersionQueryPending = true;
         updateByteStatus(0);
       }
 
@@ -243,7 +243,7 @@ namespace WPF_MA10
             // gives 12. A name with a non-numeric tail throws here.
             myPort.Open("virtualHost", Convert.ToInt32(myPort.PortName.Substring(3, myPort.PortName.Length - 3)));
             // Setting this flag makes the stage tree views rebuild once stages are found.
-            SATVI_flag = true; //Active Stage Tree Views Initialized
+            axisVersionQueryPending = true; // the device tree asks each axis for its version again
             iniTmrSendQueue();
           }
         }

@@ -581,10 +581,10 @@ namespace WPF_MA10
         private string tab_name = "Command";
 
         /// <summary>
-        /// This starts true, so "Post-Post-System" replies are stored into SATVI_names without any
+        /// This starts true, so "Post-Post-System" replies are stored into axisVersionNames without any
         /// prior step.
         /// </summary>
-        private bool SATVI_flag = true;
+        private bool axisVersionQueryPending = true;
 
         #endregion
 
@@ -994,18 +994,18 @@ namespace WPF_MA10
                     {
                         Console.WriteLine(msg);
                     }
-                    // The VER reply is stored at SATVI_axis - 1. If that index is out of range,
+                    // The VER reply is stored at versionQueryAxis - 1. If that index is out of range,
                     // the exception is swallowed before tabTimeout.Stop, so the timer keeps
                     // running.
-                    if (SATVI_flag && tab_name == "Post-Post-System")
+                    if (axisVersionQueryPending && tab_name == "Post-Post-System")
                     {
                         try
                         {
                             Console.WriteLine("SATVI_Flag is true");
-                            Console.WriteLine("These are the following responses from " + SATVI_axis.ToString() + "VER?: ");
+                            Console.WriteLine("These are the following responses from " + versionQueryAxis.ToString() + "VER?: ");
 
-                            SATVI_names[SATVI_axis - 1] = msg;
-                            Console.WriteLine(SATVI_names[SATVI_axis - 1].ToString());
+                            axisVersionNames[versionQueryAxis - 1] = msg;
+                            Console.WriteLine(axisVersionNames[versionQueryAxis - 1].ToString());
                             tabTimeout.Stop();
                         }
                         catch { }
