@@ -44,7 +44,7 @@ namespace WPF_MA10   //=========================================================
     {
         #region "Update Stage and Serial Port Timers"
 
-        private void ttmrSystemUpdate_Elapsed(object sender, EventArgs e)
+        private void tmrSystemUpdate_Elapsed(object sender, EventArgs e)
         {
             if (myController.OpMode == opStates.ACTIVE)
             {
@@ -79,7 +79,7 @@ namespace WPF_MA10   //=========================================================
         /// <summary>
         /// Resets both this window's and the controller's discovery states, so every open starts
         /// discovery from the beginning. tmrQuerySystem must already exist from
-        /// cnstrtTmrQuerySystem.
+        /// constructTmrQuerySystem.
         /// </summary>
         public void iniTmrQuerySystem() // INITIALIZE TIMER
         {
@@ -90,11 +90,11 @@ namespace WPF_MA10   //=========================================================
             tmrQuerySystem.IsEnabled = true;
 
         }
-        public void cnstrtTmrQuerySystem() // CONSTURCT TIMER
+        public void constructTmrQuerySystem() // CONSTRUCT TIMER
         {
             tmrQuerySystem = new System.Windows.Threading.DispatcherTimer();
             tmrQuerySystem.Interval = TimeSpan.FromMilliseconds(200);
-            tmrQuerySystem.Tick += new EventHandler(ttmrQuerySystem_Elapsed);
+            tmrQuerySystem.Tick += new EventHandler(tmrQuerySystem_Elapsed);
             tmrQuerySystem.IsEnabled = false;
         }
 
@@ -103,7 +103,7 @@ namespace WPF_MA10   //=========================================================
         /// both discovery states to 19 and 3 gives up. Any other value means a controller was
         /// found.
         /// </summary>
-        private void ttmrQuerySystem_Elapsed(object sender, EventArgs e)
+        private void tmrQuerySystem_Elapsed(object sender, EventArgs e)
         {
             switch (myController.querySystem())
             {
@@ -251,7 +251,7 @@ namespace WPF_MA10   //=========================================================
                                         {
                                             btnComOpen_Click(null, null); // Close Port
                                             respComClosed();
-                                            poplulateAvailableSerialPorts();
+                                            populateAvailableSerialPorts();
                                         }
                                         CommACKNAK = 0;
                                     }
@@ -321,7 +321,7 @@ namespace WPF_MA10   //=========================================================
                             {
                                 btnComOpen_Click(null, null); // Close Port
                                 respComClosed();
-                                poplulateAvailableSerialPorts();
+                                populateAvailableSerialPorts();
                             }
                         }
                         else if (myMsg.Command == "POS")
@@ -829,7 +829,7 @@ namespace WPF_MA10   //=========================================================
         {
             // BeginInvoke moves each received message onto the UI thread, where hndlMsg handles
             // them one at a time.
-            this.Dispatcher.BeginInvoke(eventIncommingMsg, msgIn);; // this function call (hndlMsg) carries out any response to the incoming message
+            this.Dispatcher.BeginInvoke(eventIncomingMsg, msgIn);; // this function call (hndlMsg) carries out any response to the incoming message
         }
 
         public void event_SerialOnPortStatusChange(object sender, string status)
@@ -965,13 +965,13 @@ namespace WPF_MA10   //=========================================================
             myPort.event_OnMsgReceived += new PortEventHandler(Serial_OnMsgReceived);
             myPort.event_OnPortStatusChange += new PortEventHandler(event_SerialOnPortStatusChange);
 
-            poplulateAvailableSerialPorts();
+            populateAvailableSerialPorts();
         }
         /// <summary>
         /// The port saved by the last successful discovery is preselected. Otherwise, or if that
         /// port is no longer listed, the first port is selected. With no ports, Open is disabled.
         /// </summary>
-        private void poplulateAvailableSerialPorts()
+        private void populateAvailableSerialPorts()
         {
             Int32 sp = 0;
 

@@ -491,7 +491,7 @@ namespace WPF_MA10
             //Stop Serial Port Timer
             tmrQueryAvailableSerialPorts.IsEnabled = false;
             // Receiving is set up before the system query timer starts sending.
-            myPort.Ini_IP_Recieve();
+            myPort.Ini_IP_Receive();
             iniTmrQuerySystem();
             ini_tmr_ip_loss();
         }

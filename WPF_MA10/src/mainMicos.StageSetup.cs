@@ -63,11 +63,11 @@ namespace WPF_MA10
 
                 // Per-axis arrays and display units are rebuilt only when populating succeeds;
                 // otherwise the ones from the previous call stay in place.
-                if (myController.poplulateAxis(AxisVals, 100))
+                if (myController.populateAxis(AxisVals, 100))
                 {
                     LoadSetting();
 
-                    // This assumes poplulateAxis left at least one item in cbCmdAxis; an empty
+                    // This assumes populateAxis left at least one item in cbCmdAxis; an empty
                     // list throws here.
                     cbCmdAxis.Text = cbCmdAxis.Items[0].ToString();
 
@@ -116,7 +116,7 @@ namespace WPF_MA10
                     }
                 }
 
-                // The reset and the timer start run even when poplulateAxis returns false. In that
+                // The reset and the timer start run even when populateAxis returns false. In that
                 // case validation works with the arrays and units from the last successful
                 // populate.
                 cvState = 0;

@@ -1058,7 +1058,7 @@ namespace WPF_MA10
 
     private void cbAvailableSerialPorts_DropDownOpened(object sender, EventArgs e)
     {
-      poplulateAvailableSerialPorts();
+      populateAvailableSerialPorts();
     }
 
     private void cbEAD_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -92,7 +92,7 @@ namespace WPF_MA10
                     new WindowAspectRatio(window);
                 }
 
-                private IntPtr DragHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handeled)
+                private IntPtr DragHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
                 {
 
                     // WINDOWPOSCHANGING does not say which edge is dragged, so the WM_SIZING edge
@@ -138,7 +138,7 @@ namespace WPF_MA10
                         // Windows reads the altered size back from lParam, so the copy must be
                         // written back.
                         Marshal.StructureToPtr(wp, lParam, true);
-                        handeled = true;
+                        handled = true;
                     }
                     return IntPtr.Zero;
                 }

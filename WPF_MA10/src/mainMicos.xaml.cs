@@ -471,7 +471,7 @@ namespace WPF_MA10
         /// These are private delegates invoked through Dispatcher.BeginInvoke by the timers. They
         /// are assigned in InitializeNonVisualElements.
         /// </summary>
-        private event mainMicos.delProcessMsg eventIncommingMsg;
+        private event mainMicos.delProcessMsg eventIncomingMsg;
         private event mainMicos.delUpdateConnStatus eventUpdateConnStatus;
         private event mainMicos.delUpdateStage eventUpdateStage;
         private event mainMicos.delUpdateStageProperties eventUpdateStageProperties;
@@ -636,7 +636,7 @@ namespace WPF_MA10
             this.iniTimerQueryAvailableSerialPorts();
 
             this.iniTmrLoopMovement();
-            this.cnstrtTmrQuerySystem();
+            this.constructTmrQuerySystem();
  
 
 
@@ -778,7 +778,7 @@ namespace WPF_MA10
         {
             eventUpdateConnStatus =
                 new mainMicos.delUpdateConnStatus(hndlPortStatusChange);
-            eventIncommingMsg = new mainMicos.delProcessMsg(hndlMsg);
+            eventIncomingMsg = new mainMicos.delProcessMsg(hndlMsg);
             eventUpdateStageProperties = new mainMicos.delUpdateStageProperties(hndlUpdateStageProperties);
             eventUpdateStage = new mainMicos.delUpdateStage(hndlUpdateStage);
             eventUpdateByteStatus = new mainMicos.delUpdateByteStatus(hndlUpdateByteStatus);
@@ -1146,7 +1146,7 @@ namespace WPF_MA10
             // and plugging in another between two ticks leaves the list as it was.
             if (!(qaspCount == myPort.AvailablePorts.Count))
             {
-                this.poplulateAvailableSerialPorts();
+                this.populateAvailableSerialPorts();
                 qaspCount = myPort.AvailablePorts.Count;
                 try
                 {
@@ -1258,7 +1258,7 @@ namespace WPF_MA10
 
             tmrSystemUpdate = new DispatcherTimer();
             tmrSystemUpdate.Interval = TimeSpan.FromMilliseconds(500);
-            tmrSystemUpdate.Tick += this.ttmrSystemUpdate_Elapsed;
+            tmrSystemUpdate.Tick += this.tmrSystemUpdate_Elapsed;
             // Unlike the other timers, this one starts enabled, so status requests begin ticking
             // as soon as Window_Loaded returns, before any port is opened.
             tmrSystemUpdate.IsEnabled = true;

@@ -46,7 +46,7 @@ namespace SELNOVIA.Tests
             Assert.True(_port.IP_OPEN("127.0.0.1"));
             Assert.True(accept.Wait(WAIT_MS));
             _controller = accept.Result;
-            _port.Ini_IP_Recieve();
+            _port.Ini_IP_Receive();
             NetworkStream stream = _controller.GetStream();
             stream.ReadTimeout = WAIT_MS;
             return stream;

@@ -149,7 +149,7 @@ namespace SELNOVIA.COMM
         }
 
         // Starts the background thread that reads the open TCP connection.
-        public void Ini_IP_Recieve()
+        public void Ini_IP_Receive()
         {
             TcpClient client = _TcpClient;
             if (client == null)

@@ -458,7 +458,7 @@ namespace SELNOVIA.Controller.MMC100
         /// Fills hv with "Axis n" labels. It returns true when they come from discovered stages,
         /// and false when they come from the count fallback.
         /// </summary>
-        public bool poplulateAxis(ObservableCollection<String> hv, int count)
+        public bool populateAxis(ObservableCollection<String> hv, int count)
         {
             hv.Clear();
             if (Stages.Count > 0)
