@@ -93,7 +93,7 @@ namespace WPF_MA10   //=========================================================
         public void constructTmrQuerySystem() // CONSTRUCT TIMER
         {
             tmrQuerySystem = new System.Windows.Threading.DispatcherTimer();
-            tmrQuerySystem.Interval = TimeSpan.FromMilliseconds(200);
+            tmrQuerySystem.Interval = TimeSpan.FromMilliseconds(QUERY_SYSTEM_TIME);
             tmrQuerySystem.Tick += new EventHandler(tmrQuerySystem_Elapsed);
             tmrQuerySystem.IsEnabled = false;
         }
@@ -145,7 +145,7 @@ namespace WPF_MA10   //=========================================================
                         Properties.Settings.Default.PortName = "Ethernet";
                         // Ethernet always polls at 91 ms, the same interval iniTmrRequestPosition
                         // sets. Serial uses POSITION_REQUEST_DELAY_RAPID.
-                        turnOnRequestPosition(91);
+                        turnOnRequestPosition(POSITION_REQUEST_DELAY_NORMAL);
                     }
                     else
                     {
@@ -180,10 +180,10 @@ namespace WPF_MA10   //=========================================================
             MsgQue = new Queue<mcMessage>(); // Queue<mcMessage>
             tmrSendQueue = new System.Windows.Threading.DispatcherTimer();
             if(myPort.IsOpen)
-                tmrSendQueue.Interval = TimeSpan.FromMilliseconds(20);
+                tmrSendQueue.Interval = TimeSpan.FromMilliseconds(QueueSendTimer);
             else if (myPort.IS_IP_OPEN())
                  //timer had to be changed for ethernet because otherwise it would send too many packages then terminate the connection
-                tmrSendQueue.Interval = TimeSpan.FromMilliseconds(15);
+                tmrSendQueue.Interval = TimeSpan.FromMilliseconds(QueueSendTimerETH);
 
             tmrSendQueue.Tick += new EventHandler(tmrSendQueue_Elapsed);
             tmrSendQueue.IsEnabled = true;
@@ -368,7 +368,7 @@ namespace WPF_MA10   //=========================================================
         public void iniTmrRequestPosition() // INITIALIZE TIMER
         {
             tmrRequestPosition = new System.Windows.Threading.DispatcherTimer();
-            tmrRequestPosition.Interval = TimeSpan.FromMilliseconds(91);
+            tmrRequestPosition.Interval = TimeSpan.FromMilliseconds(POSITION_REQUEST_DELAY_NORMAL);
             tmrRequestPosition.Tick += new EventHandler(tmrRequestPosition_Elapsed);
             tmrRequestPosition.IsEnabled = false;
 
@@ -385,11 +385,11 @@ namespace WPF_MA10   //=========================================================
 
                     // Bit value 8 of the status byte switches polling to 53 ms. Nothing here sets
                     // it back; only turnOnRequestPosition does.
-                    if ((myController.ActiveStage.SystemStatusByte & 8) != 0)
+                    if ((myController.ActiveStage.SystemStatusByte & STATUS_BYTE_IS_MOVING) != 0)
                     {
                         this.Dispatcher.BeginInvoke(eventRequestPosition);
 
-                        tmrRequestPosition.Interval = TimeSpan.FromMilliseconds(53);
+                        tmrRequestPosition.Interval = TimeSpan.FromMilliseconds(POSITION_REQUEST_DELAY_RAPID);
                     }
                 }
                 catch
@@ -440,8 +440,8 @@ namespace WPF_MA10   //=========================================================
 
         /// <summary>
         /// After being enabled with cvState at 0, this waits three ticks (450 ms at 150 ms). It
-        /// then clears nullFlag on the fourth tick and stops. cvState is left at 3, so a later
-        /// start without resetting it clears nullFlag on its first tick. With no stages, the timer
+        /// then clears stagePropertiesLoaded on the fourth tick and stops. cvState is left at 3, so a later
+        /// start without resetting it clears stagePropertiesLoaded on its first tick. With no stages, the timer
         /// simply stops.
         /// </summary>
         private void tmrChangeValidation_Elapsed(object sender, EventArgs e)
@@ -462,7 +462,7 @@ namespace WPF_MA10   //=========================================================
                         cvState++;
                         break;
                     case 3:
-                        nullFlag = 0;
+                        stagePropertiesLoaded = 0;
 
                         tmrChangeValidation.IsEnabled = false;
 

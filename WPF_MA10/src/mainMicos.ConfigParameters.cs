@@ -110,9 +110,9 @@ namespace WPF_MA10
             int id;
             if (myController.ActiveStage.MotorOn == 0)
             {
-                // The list index is 0-based and each step is QueueSendTimer wide, so index n sends
-                // QueueSendTimer * (n + 1). With QueueSendTimer = 20, index 2 sends 60.
-                id = QueueSendTimer * cbPWM.SelectedIndex + QueueSendTimer;
+                // The list index is 0-based and each step is PWM_FREQUENCY_STEP wide, so index n sends
+                // PWM_FREQUENCY_STEP * (n + 1). With PWM_FREQUENCY_STEP = 20, index 2 sends 60.
+                id = PWM_FREQUENCY_STEP * cbPWM.SelectedIndex + PWM_FREQUENCY_STEP;
                 TransmitActiveStageCmd("PWM", id.ToString(), false);
 
             }
@@ -122,7 +122,7 @@ namespace WPF_MA10
                 // instead of the new choice, and the list snaps back to that frequency.
                 TransmitActiveStageCmd("PWM", myController.ActiveStage.PWMFrequency.ToString(), false);
                 // return back to the correct selection
-                cbPWM.SelectedIndex = (Convert.ToInt32(myController.ActiveStage.PWMFrequency) - QueueSendTimer) / QueueSendTimer;
+                cbPWM.SelectedIndex = (Convert.ToInt32(myController.ActiveStage.PWMFrequency) - PWM_FREQUENCY_STEP) / PWM_FREQUENCY_STEP;
             }
 
             // update the table with the new values

@@ -58,6 +58,10 @@ namespace WPF_MA10
         private const int SYSTEM_STATUS_DELAY_NORMAL = 91;      // purposely slow down last status display for motion start/stop
         private const int SYSTEM_STATUS_DELAY_SLOW = 149;        // extra slow down when using remote motion of a DC motor Controller
         private const int QUERY_SYSTEM_TIME = 200;
+        private const int TRACE_TIMEOUT = 10;                    // traceTimeout ticks (1 s) before a trace download fails
+        private const int TAB_TIMEOUT = 10;                      // tabTimeout ticks (50 ms) before a tab waits no longer
+        private const int PWM_FREQUENCY_STEP = 20;               // PWM frequency list: 20, 40, 60, 80, 100
+        private const int IP_REPLY_PREFIX_LENGTH = 20;           // Ethernet replies may carry this many characters before '#'
 
         // ------------------ Global Variables ----------------------------
         private wpfSettings mySettings;        // configuration MMC wide structure
@@ -166,7 +170,7 @@ namespace WPF_MA10
         private int _sqState;
 
         // global variables
-        private int _nullFlag;
+        private int _stagePropertiesLoaded;
         private int _CommACKNAK;
 
         // 1.16.6

@@ -138,7 +138,7 @@ namespace WPF_MA10
         }
         private void refresh_action()
         {
-            int rfrshnumber = 1;
+            int programNumber = 1;
             MsgQue.Clear();
             //Disable system query timers and all required timers
             //timer to get repetitive responses from controller, each controller response
@@ -149,19 +149,19 @@ namespace WPF_MA10
             settings_responses = new List<string>();
             settingsUploading = true;
 
-            var refresher_pgrms = new System.Windows.Threading.DispatcherTimer();
-            refresher_pgrms.Interval = TimeSpan.FromMilliseconds(40);
-            refresher_pgrms.Tick += (sender, e) =>
+            var programListTimer = new System.Windows.Threading.DispatcherTimer();
+            programListTimer.Interval = TimeSpan.FromMilliseconds(40);
+            programListTimer.Tick += (sender, e) =>
             {
 
                 // Each 40 ms tick asks for one program, LST1 to LST{MAX_PROGRAMS}. The tick after
                 // the last request stops the timer and parses what has collected in
                 // settings_responses.
-                if (rfrshnumber == (MAX_PROGRAMS + 1))
+                if (programNumber == (MAX_PROGRAMS + 1))
                 {
 
-                    refresher_pgrms.Stop();
-                    rfrshnumber = 1;
+                    programListTimer.Stop();
+                    programNumber = 1;
 
                     //Parse and add the data to comoBox 
                     populatePGMList();
@@ -196,18 +196,18 @@ namespace WPF_MA10
                         // refresh always ends.
                         if (myController.ActiveStage.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!myController.ActiveStage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !myController.ActiveStage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
                         {
-                            TransmitActiveStageCmd("LST" + rfrshnumber, false);
+                            TransmitActiveStageCmd("LST" + programNumber, false);
                         }
                         
                     }
                     catch { }
 
-                    rfrshnumber = rfrshnumber + 1;
+                    programNumber = programNumber + 1;
                 }
 
             };
 
-            refresher_pgrms.Start();
+            programListTimer.Start();
             // The button stays disabled until the final tick, so a second refresh cannot overlap
             // this one.
             rfrsh_pgms.IsEnabled = false;
@@ -645,7 +645,7 @@ namespace WPF_MA10
             tab_name = "Motion";
             if (myController.OpMode == opStates.ACTIVE)
             {
-                mcMMC101 z = myController.ActiveStage;
+                mcMMC101 stage = myController.ActiveStage;
                 TransmitActiveStageRequest("VER", false);
                 // The tab header stays locked and the periodic timers stay stopped until
                 // tabTimeout releases them.
@@ -659,7 +659,7 @@ namespace WPF_MA10
                 btINI.Opacity = .5;
                 // INI is only usable when the firmware version starts with "N". Otherwise the
                 // button is dimmed and ignores clicks.
-                if (z.FirmwareVersion.ToString().Substring(0,1) == "N")
+                if (stage.FirmwareVersion.ToString().Substring(0,1) == "N")
                 {
                     btINI.Focusable = true;
                     btINI.IsHitTestVisible = true;
@@ -676,7 +676,7 @@ namespace WPF_MA10
 
 
 
-                if (z.MotorOn == 0) //Log indcator that coutner is on
+                if (stage.MotorOn == 0) //Log indcator that coutner is on
                 {
                     rbMOTe.IsChecked = false;
                     rbMOTd.IsChecked = true;
@@ -688,7 +688,7 @@ namespace WPF_MA10
                 }
 
                 //necessary so that motion tab can run mot command
-                if (z.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!z.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !z.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
+                if (stage.FirmwareVersion.StartsWith("?", StringComparison.Ordinal) || (!stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal) && !stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)))
                 {
                     TransmitActiveStageRequest("VEL", false);
                     TransmitActiveStageRequest("ACC", false);
@@ -712,9 +712,8 @@ namespace WPF_MA10
 
         private void tabTimeout_Tick(object sender, EventArgs e)
         {
-            // This shares TRACE_TIMEOUT but ticks every 50 ms, so the tab is released after about
-            // TRACE_TIMEOUT × 50 ms.
-            if (tab_ticks >= TRACE_TIMEOUT)
+            // Ticks are 50 ms apart, so the tab is released after about TAB_TIMEOUT × 50 ms.
+            if (tab_ticks >= TAB_TIMEOUT)
             {
                 //Timeout
                 tabTimeout.Stop();

@@ -457,7 +457,7 @@ using SELNOVIA.Controller.MMC100;
             this.tbDEC.Text = string.Format("{0:0.000#}", stage.Deceleration);
             // Set only after every field has been filled. cbCmdAxis_DropDownClosed clears it to 0
             // before switching axes.
-            this.nullFlag = 1;
+            this.stagePropertiesLoaded = 1;
         }
 
         /// <summary>
@@ -593,7 +593,7 @@ using SELNOVIA.Controller.MMC100;
                     myController.Offset = cbCmdAxis.SelectedIndex;
                     // Cleared before the new axis is loaded. hndlUpdateStageProperties sets it
                     // back to 1 once its fields are filled.
-                    nullFlag = 0;
+                    stagePropertiesLoaded = 0;
                     // Attributes are rebuilt in the currently selected unit system before they are
                     // bound to lvDevProperties.
                     myController.ActiveStage.updateAttributes(Properties.Settings.Default.DisplayIsLinear);

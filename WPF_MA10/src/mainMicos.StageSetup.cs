@@ -43,7 +43,7 @@ namespace WPF_MA10
             // start and no tab setup.
             if (myController.Stages.Count > 0) //for case where there are less stages this re-adjusts the Axes.
             {
-                nullFlag = 0;
+                stagePropertiesLoaded = 0;
 
                 // Use the try catch method because the text box is not ran when the null event is ran
                 try

@@ -28,9 +28,9 @@ namespace WPF_MA10
     {
         #region Constants
         /// <summary>
-        /// TRACE_TIMEOUT is the delay in milliseconds between firmware polls in the Motion branch.
+        /// VERSION_POLL_DELAY is the delay in milliseconds between firmware polls in the Motion branch.
         /// </summary>
-        private const int TRACE_TIMEOUT = 10;
+        private const int VERSION_POLL_DELAY = 10;
         #endregion
 
         #region Fields
@@ -48,12 +48,12 @@ namespace WPF_MA10
 
                 // The loop ends once FirmwareVersion reads something other than "?", or after 100
                 // passes (at least a second) when no VER reply comes, so the tab still completes.
-                // Each pass awaits TRACE_TIMEOUT ms, so the dispatcher keeps running and can
+                // Each pass awaits VERSION_POLL_DELAY ms, so the dispatcher keeps running and can
                 // process the VER reply queued just above.
                 int polls = 0;
                 while (stage.FirmwareVersion.ToString().Equals("?") && polls++ < 100)
                 {
-                    await Task.Delay(TRACE_TIMEOUT);
+                    await Task.Delay(VERSION_POLL_DELAY);
                 }
 
                 btINI.Focusable = false;

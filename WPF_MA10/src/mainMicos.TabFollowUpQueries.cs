@@ -34,9 +34,9 @@ namespace WPF_MA10
                 restartAllConfigBoxes();
                 string firmware = tstage.FirmwareVersion;
                 int firmware_index = 0;
-                int firmware_index1 = 0;
-                int firmware_index2 = 0;
-                int firmware_index3 = 0;
+                int firmware_major = 0;
+                int firmware_minor = 0;
+                int firmware_patch = 0;
                 string firmware_name = null;
 
                 // IndexOf returns the first match, so the split happens at the earliest lowercase
@@ -72,23 +72,23 @@ namespace WPF_MA10
                 /* letters to send to the correct header */
                 /*---------------------------------------*/
                 firmware_index = firmware.IndexOf('.');
-                // This parses major, minor and patch into firmware_index1, firmware_index2 and
-                // firmware_index3, so "1.5.60" gives 1, 5 and 60. A part that fails TryParse, such
+                // This parses major, minor and patch into firmware_major, firmware_minor and
+                // firmware_patch, so "1.5.60" gives 1, 5 and 60. A part that fails TryParse, such
                 // as "60a", stays 0. A version with one dot leaves minor and patch at 0 ("1.5"
                 // gives 1, 0, 0), and one with no dot leaves all three at 0.
                 if (firmware_index != -1)
                 {
-                    if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_index1))
+                    if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_major))
                     {
-                        firmware_index1 = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                        firmware_major = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
                     }
                     firmware = firmware.Remove(0, firmware_index+1);
                     firmware_index = firmware.IndexOf('.');
                     if (firmware_index != -1)
                     {
-                        if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_index2))
+                        if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_minor))
                         {
-                            firmware_index2 = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                            firmware_minor = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
                         }
                         firmware = firmware.Remove(0, firmware_index + 1);
                         firmware_index = firmware.Length;
@@ -96,9 +96,9 @@ namespace WPF_MA10
                         {
                             // The length is the whole remainder, so the last part is parsed in
                             // full.
-                            if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_index3)) 
+                            if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_patch)) 
                             {
-                                firmware_index3 = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                                firmware_patch = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
                             }
                         }
                     }
@@ -422,7 +422,7 @@ namespace WPF_MA10
                         // The encoder and hard-stop fields are shown only for firmware newer than
                         // 1.4.55, compared part by part from the major number down. 1.4.55 and
                         // 1.3.60 hide them, while 1.4.56 and 1.5.0 show them.
-                        if (firmware_index1 > 1 || (firmware_index1 == 1 && (firmware_index2 > 4 || (firmware_index2 == 4 && firmware_index3 > 55))))
+                        if (firmware_major > 1 || (firmware_major == 1 && (firmware_minor > 4 || (firmware_minor == 4 && firmware_patch > 55))))
                         {
                             lbCES_8_Top.Visibility = Visibility.Visible;
                             recCES_8.Visibility = Visibility.Visible;

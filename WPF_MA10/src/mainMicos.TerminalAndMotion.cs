@@ -874,31 +874,31 @@ namespace WPF_MA10
 
     private void tbStageProperties_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
     {
-      System.Windows.Controls.TextBox btn = (System.Windows.Controls.TextBox)sender;
-      if (btn.Text.Length > 0)
+      System.Windows.Controls.TextBox tb = (System.Windows.Controls.TextBox)sender;
+      if (tb.Text.Length > 0)
       {
         // Every keystroke sends the current text with no read-back. Enter and focus loss send it
         // again and then request the stored value.
-        TransmitActiveStageCmd(btn.Name.Substring(2, 3), btn.Text, false);
+        TransmitActiveStageCmd(tb.Name.Substring(2, 3), tb.Text, false);
       }
     }
 
     private void tbStageProperties_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
     {
-      System.Windows.Controls.TextBox btn = (System.Windows.Controls.TextBox)sender;
+      System.Windows.Controls.TextBox tb = (System.Windows.Controls.TextBox)sender;
       if (e.Key == Key.Return)
       {
-        if (btn.Text.Length > 0)
+        if (tb.Text.Length > 0)
         {
-          TransmitActiveStageCmd(btn.Name.Substring(2, 3), btn.Text, true);
-          TransmitActiveStageRequest(btn.Name.Substring(2, 3), true);
+          TransmitActiveStageCmd(tb.Name.Substring(2, 3), tb.Text, true);
+          TransmitActiveStageRequest(tb.Name.Substring(2, 3), true);
 
           // A change to REZ or ENC also re-reads VMX.
-          if (btn.Name.Substring(2, 3) == "REZ")
+          if (tb.Name.Substring(2, 3) == "REZ")
           {
             TransmitActiveStageRequest("VMX", true);
           }
-          if (btn.Name.Substring(2, 3) == "ENC")
+          if (tb.Name.Substring(2, 3) == "ENC")
           {
             TransmitActiveStageRequest("VMX", true);
           }
@@ -908,17 +908,17 @@ namespace WPF_MA10
 
     private void tbStageProperties_LostFocus(object sender, RoutedEventArgs e)
     {
-      System.Windows.Controls.TextBox btn = (System.Windows.Controls.TextBox)sender;
-      if (btn.Text.Length > 0)
+      System.Windows.Controls.TextBox tb = (System.Windows.Controls.TextBox)sender;
+      if (tb.Text.Length > 0)
       {
-        TransmitActiveStageCmd(btn.Name.Substring(2, 3), btn.Text, true);
-        TransmitActiveStageRequest(btn.Name.Substring(2, 3), true);
+        TransmitActiveStageCmd(tb.Name.Substring(2, 3), tb.Text, true);
+        TransmitActiveStageRequest(tb.Name.Substring(2, 3), true);
 
-        if (btn.Name.Substring(2, 3) == "REZ")
+        if (tb.Name.Substring(2, 3) == "REZ")
         {
           TransmitActiveStageRequest("VMX", true);
         }
-        if (btn.Name.Substring(2, 3) == "ENC")
+        if (tb.Name.Substring(2, 3) == "ENC")
         {
           TransmitActiveStageRequest("VMX", true);
         }

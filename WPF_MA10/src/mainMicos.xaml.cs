@@ -280,7 +280,7 @@ namespace WPF_MA10
         /// This is true only after a NanoDrive VER reply; any other reply in the Command or Program
         /// Creator tab sets it back to false.
         /// </summary>
-        public bool _nd_conf_flag
+        public bool NdConfFlag
         {
             get { return nd_conf_flag; }
             set
@@ -292,7 +292,7 @@ namespace WPF_MA10
         /// This exposes the mmc110_pgm_flag array itself. An entry is 1 once that axis, counted
         /// from 1, answered VER as NanoDrive or MMC-110.
         /// </summary>
-        public int[] _mmc111_pgm_flag
+        public int[] Mmc110PgmFlag
         {
             get { return mmc110_pgm_flag; }
             set
@@ -458,12 +458,12 @@ namespace WPF_MA10
             }
         }
 
-        public int nullFlag
+        public int stagePropertiesLoaded
         {
-            get { return _nullFlag; }
+            get { return _stagePropertiesLoaded; }
             set
             {
-                _nullFlag = value;
+                _stagePropertiesLoaded = value;
             }
         }
 
@@ -662,7 +662,7 @@ namespace WPF_MA10
 
             // A new int array is already all zero. This loop matters only when Loaded fires again,
             // and it clears flags from earlier VER replies.
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < mmc110_pgm_flag.Length; i++)
             {
                 mmc110_pgm_flag[i] = 0;
             }
@@ -912,10 +912,10 @@ namespace WPF_MA10
                         this.fillCommandMessage(msg);
                     if (!settingsUploading && tab_name == "Command")
                     {
-                        // When the network link is open and msg has a '#' at index QueueSendTimer,
+                        // When the network link is open and msg has a '#' at index IP_REPLY_PREFIX_LENGTH,
                         // everything before that index is dropped. The length check keeps the
                         // index inside the string.
-                        if (myPort.IS_IP_OPEN() && msg.Length > QueueSendTimer && msg[QueueSendTimer] == '#') { msg = msg.Substring(QueueSendTimer); }
+                        if (myPort.IS_IP_OPEN() && msg.Length > IP_REPLY_PREFIX_LENGTH && msg[IP_REPLY_PREFIX_LENGTH] == '#') { msg = msg.Substring(IP_REPLY_PREFIX_LENGTH); }
                         // A set commandVER suppresses exactly one terminal echo and then clears
                         // itself.
                         if (commandVER)
@@ -933,7 +933,7 @@ namespace WPF_MA10
                             // mmc110_pgm_flag, so only axes 1 to 100 can be recorded.
                             int axis_detect = int.Parse(myMsg.Axis);
 
-                            // Every non-VER reply in this tab resets _nd_conf_flag to false, so
+                            // Every non-VER reply in this tab resets NdConfFlag to false, so
                             // the flag only describes the reply that came just before.
                             // Substring(1, 9) skips the first character and needs msg to be at
                             // least 10 characters long; a shorter reply throws, and the catch
@@ -941,17 +941,17 @@ namespace WPF_MA10
                             if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 9) == "NanoDrive")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
-                                _nd_conf_flag = true;
+                                NdConfFlag = true;
                             }
                             else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
-                                _nd_conf_flag = false;
+                                NdConfFlag = false;
 
                             }
                             else
                             {
-                                _nd_conf_flag = false;
+                                NdConfFlag = false;
                             }
                         }
                         catch
@@ -971,18 +971,18 @@ namespace WPF_MA10
                             if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 11) == "NanoDrive_v")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
-                                _nd_conf_flag = true;
+                                NdConfFlag = true;
 
                             }
                             else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
-                                _nd_conf_flag = false;
+                                NdConfFlag = false;
 
                             }
                             else
                             {
-                                _nd_conf_flag = false;
+                                NdConfFlag = false;
                             }
                         }
                         catch
@@ -1024,8 +1024,8 @@ namespace WPF_MA10
                         homeActive = false;
                         // A home request is finished when the next status reply arrives; that
                         // reply restarts the position and status requests.
-                        this.turnOnRequestPosition(91);
-                        this.turnOnRequestSystemStatus(91);
+                        this.turnOnRequestPosition(POSITION_REQUEST_DELAY_NORMAL);
+                        this.turnOnRequestSystemStatus(SYSTEM_STATUS_DELAY_NORMAL);
                     }
                     // Every status reply resets CommACKNAK to 0.
                     this.CommACKNAK = 0;

@@ -403,7 +403,7 @@ public class Page {
 
       // Mark Records Boot Region for Non-Upload
       foreach (Record erec in Records) {
-        if (erec.Address < 65536) {
+        if (erec.Address < Flash.LPC1769_BOOT_SIZE) {
           erec.Upload = false;
         }
       }
