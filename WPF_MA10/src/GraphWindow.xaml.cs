@@ -55,7 +55,7 @@ namespace WPF_MA10
         /// <summary>
         /// Fixed seven decimals, e.g. 0.5 shows as "0.5000000".
         /// </summary>
-        private Func<double, string> sigfigFormat = y => string.Format("{0:0.0000000}", y);
+        private Func<double, string> sevenDecimalFormat = y => string.Format("{0:0.0000000}", y);
 
         /// <summary>
         /// With tracing true the window shows recorded traces and no timer is created. With false
@@ -88,8 +88,8 @@ namespace WPF_MA10
                 encoder2.Visibility = Visibility.Collapsed; encoder2.IsEnabled = false;
                 dac2.Visibility = Visibility.Collapsed; dac2.IsEnabled = false;
                 xaxis.ShowLabels = true;
-                cbLabel.Visibility = Visibility.Collapsed; OverlayBox.Visibility = Visibility.Collapsed;
-                label35.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
+                lblOpenMode.Visibility = Visibility.Collapsed; OverlayBox.Visibility = Visibility.Collapsed;
+                lblTraceHeader.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
                 rst.IsEnabled = false; rst.Visibility = Visibility.Collapsed;
             }
         }
@@ -109,12 +109,11 @@ namespace WPF_MA10
         private void iniGraph()
         {
             //configuring the graph
-            var dayConfig = Mappers.Xy<MeasureModel>()
-                .X(x => x.Elapsed)
-                .Y(x => x.Value);
             // This registers the mapper globally for MeasureModel: Elapsed is plotted on x and
             // Value on y, for every chart in the process.
-            Charting.For<MeasureModel>(dayConfig);
+            Charting.For<MeasureModel>(Mappers.Xy<MeasureModel>()
+                .X(x => x.Elapsed)
+                .Y(x => x.Value));
 
             //create point list to graph
             GValues     = new GearedValues<MeasureModel>();
@@ -133,7 +132,7 @@ namespace WPF_MA10
             GValues6.WithQuality(Quality.Highest);
 
             //animation
-            charty.AnimationsSpeed = TimeSpan.FromMilliseconds(live_graph_polling);
+            chart.AnimationsSpeed = TimeSpan.FromMilliseconds(live_graph_polling);
 
             graph_x_value = 0;                      //for manual time counter, when all points are cleared, reset counter
 
@@ -171,7 +170,7 @@ namespace WPF_MA10
             //now init all gearedvalues to timeeplapsed
             var elapsed = stopwatch.Elapsed.TotalSeconds;
 
-            yaxis.LabelFormatter = sigfigFormat;
+            yaxis.LabelFormatter = sevenDecimalFormat;
 
             double yaxismin1 = 0;
             double yaxismax1 = 0;
@@ -486,10 +485,10 @@ namespace WPF_MA10
         private void reset_Click(object sender, RoutedEventArgs e)
         {
             // NaN hands the axis limits back to chart auto-scaling, undoing any zoom or pan.
-            charty.AxisX[0].MinValue= double.NaN;
-            charty.AxisX[0].MaxValue= double.NaN;
-            charty.AxisY[0].MinValue= double.NaN;
-            charty.AxisY[0].MaxValue= double.NaN;
+            chart.AxisX[0].MinValue= double.NaN;
+            chart.AxisX[0].MaxValue= double.NaN;
+            chart.AxisY[0].MinValue= double.NaN;
+            chart.AxisY[0].MaxValue= double.NaN;
         }
 
 
@@ -497,15 +496,15 @@ namespace WPF_MA10
         private void iniTracesSettings()
         {
             // This header is replaced by the stored header when a file is opened.
-            label35.Content = "   Trace " + DateTime.Now.ToString();
+            lblTraceHeader.Content = "   Trace " + DateTime.Now.ToString();
             //labeling for the x axis for traces doesnt add enough value
 
             xaxis.ShowLabels = false;
             // Zooming is allowed on both axes for recorded traces. Limits come from the MaxRange
             // values set when traces load.
-            charty.Zoom = ZoomingOptions.Xy;
+            chart.Zoom = ZoomingOptions.Xy;
             // Trace data is static, so animations are switched off.
-            charty.DisableAnimations = true;
+            chart.DisableAnimations = true;
             theoretical_series.PointGeometry = DefaultGeometries.Circle;
             encoder_series.PointGeometry = DefaultGeometries.Circle;
             DAC_Series.PointGeometry = DefaultGeometries.Square;
@@ -593,7 +592,7 @@ namespace WPF_MA10
                         }
                         // This fourth line is read back as lines[3] and becomes the window header
                         // on open.
-                        writetext.Write("\n" + label35.Content);
+                        writetext.Write("\n" + lblTraceHeader.Content);
                         writetext.Close();
                     }
             }
@@ -660,7 +659,7 @@ namespace WPF_MA10
                 dac2.Visibility = Visibility.Collapsed;
 
                 iniTraceDisplay();
-                label35.Content = lines[3];
+                lblTraceHeader.Content = lines[3];
             }
             else if (result == true && overlayBoxindex == 1)
             {
@@ -703,10 +702,10 @@ namespace WPF_MA10
                 iniTraceDisplay2();
                 // The overlay's header is appended after the primary one so both sources stay
                 // named.
-                label35.Content += "        +          " + lines[3];
+                lblTraceHeader.Content += "        +          " + lines[3];
             }
             // Forces a full redraw after the series were refilled.
-            charty.Update(true, false);
+            chart.Update(true, false);
         }
 
         /// <summary>
