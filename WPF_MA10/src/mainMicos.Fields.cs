@@ -24,7 +24,7 @@ using LiveCharts.Geared;
 using LiveCharts.Wpf;
 
 /* ======================================================================================================
-the mainObnevio class has within it:
+the mainMicos class has within it:
 1. A main message que that the class use for all its communication with the hardware
 2. Serial port I/O support
 3. TCP socket I/O support

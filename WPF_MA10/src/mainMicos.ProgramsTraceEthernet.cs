@@ -23,7 +23,7 @@ using System.Text.RegularExpressions;
 namespace WPF_MA10
 {
     /// <summary>
-    /// Interaction logic for Main-MICOS IV2.xaml
+    /// Interaction logic for mainMicos.xaml
     /// </summary>
     public partial class mainMicos : Window
     {
@@ -639,7 +639,7 @@ namespace WPF_MA10
         /// 
         /// </summary>
 
-        #region Motinon Tab On or Off, Acc, Vel, Del and Button Toggles
+        #region Motion Tab On or Off, Acc, Vel, Del and Button Toggles
         private void tabMotion_Clicked()
         {
             tab_name = "Motion";

@@ -19,7 +19,7 @@ using System.Windows.Forms;
 namespace WPF_MA10
 {
     /// <summary>
-    /// Interaction logic for mainObnevio.xaml
+    /// Interaction logic for mainMicos.xaml
     /// </summary>
     public partial class mainMicos : Window
     {

@@ -36,7 +36,7 @@ namespace WPF_MA10
         #region Fields
         private Boolean nd_conf_flag = true;
         #endregion
-        #region Command Queing Functions 
+        #region Tab Data Functions
 
         private async void parseTabData()
         {
