@@ -561,7 +561,7 @@ namespace WPF_MA10
             saveDialog.Filter = "Text documents (.txt)|*.txt";
             saveDialog.FileName = "My Trace";
             // Both dialogs start in a Traces folder beside the executable.
-            saveDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory.ToString() + @"Traces\";
+            saveDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + @"Traces\";
             if (saveDialog.ShowDialog() == true)
                 filename = saveDialog.FileName;
 
@@ -608,7 +608,7 @@ namespace WPF_MA10
             // Set filter for file extension and default file extension
             dlg.Title = "Open Trace File";
             dlg.Filter = "Text files (*.txt)| *.txt|All files (*.*)|*.*";
-            dlg.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory.ToString() + @"Traces\";
+            dlg.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + @"Traces\";
 
             Nullable<bool> result = dlg.ShowDialog();
 

@@ -247,7 +247,7 @@ namespace WPF_MA10   //=========================================================
                                     // either way.
                                     if (CommACKNAK++ > 4)
                                     {
-                                        if((!myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-E", StringComparison.Ordinal)) && (!myController.ActiveStage.FirmwareVersion.ToString().StartsWith("NanoDrive_E", StringComparison.Ordinal)))
+                                        if((!myController.ActiveStage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal)) && (!myController.ActiveStage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal)))
                                         {
                                             btnComOpen_Click(null, null); // Close Port
                                             respComClosed();
@@ -868,7 +868,7 @@ namespace WPF_MA10   //=========================================================
             }
             catch (Exception ex)
             {
-                Trace.WriteLine(ex.Message.ToString());
+                Trace.WriteLine(ex.Message);
             }
         }
 
@@ -1040,7 +1040,7 @@ namespace WPF_MA10   //=========================================================
                 // the last outstanding command arrives.
                 if (tabbing && num_of_commands == 1)
                 {
-                    Console.WriteLine("Finished querying all commands in " + tab_name.ToString() + ". Now starting to parse data");
+                    Console.WriteLine("Finished querying all commands in " + tab_name + ". Now starting to parse data");
                     tabTimeout.Stop();
                     parseTabData();
                 }
@@ -1054,10 +1054,10 @@ namespace WPF_MA10   //=========================================================
                         // NanoDrive_E, the first reply is enough. Remaining queued requests are
                         // dropped and the tab is parsed at once. The outer check keeps firmware
                         // "?" out of this path.
-                        if ((myController.ActiveStage.FirmwareVersion.ToString() == "") || (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
-                            || (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("NanoDrive_E", StringComparison.Ordinal)))
+                        if ((myController.ActiveStage.FirmwareVersion == "") || (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
+                            || (myController.ActiveStage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal)))
                         {
-                            Console.WriteLine("Exception found: Finished querying all commands in " + tab_name.ToString() + ". Now starting to parse data");
+                            Console.WriteLine("Exception found: Finished querying all commands in " + tab_name + ". Now starting to parse data");
                             MsgQue.Clear();
                             tabTimeout.Stop();
                             parseTabData();

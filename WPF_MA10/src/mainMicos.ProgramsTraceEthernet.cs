@@ -659,7 +659,7 @@ namespace WPF_MA10
                 btINI.Opacity = .5;
                 // INI is only usable when the firmware version starts with "N". Otherwise the
                 // button is dimmed and ignores clicks.
-                if (stage.FirmwareVersion.ToString().Substring(0,1) == "N")
+                if (stage.FirmwareVersion.Substring(0,1) == "N")
                 {
                     btINI.Focusable = true;
                     btINI.IsHitTestVisible = true;

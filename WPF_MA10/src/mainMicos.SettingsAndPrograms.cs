@@ -256,19 +256,19 @@ namespace WPF_MA10
                     // A fifth firmware character of "1" selects piezo and "2" selects stepper,
                     // while a leading "N" selects ND. The version string needs at least five
                     // characters here.
-                    if (myController.ActiveStage.FirmwareVersion.ToString().Substring(4, 1) == "1")
+                    if (myController.ActiveStage.FirmwareVersion.Substring(4, 1) == "1")
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = piezo.Length;
                         timer.Start();
                     }
-                    else if (myController.ActiveStage.FirmwareVersion.ToString().Substring(4, 1) == "2")
+                    else if (myController.ActiveStage.FirmwareVersion.Substring(4, 1) == "2")
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = stepper.Length;
                         timer2.Start();
                     }
-                    else if (myController.ActiveStage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                    else if (myController.ActiveStage.FirmwareVersion.Substring(0, 1) == "N")
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = ND.Length;
@@ -308,7 +308,7 @@ namespace WPF_MA10
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.FileName = "Config for Axis" + myController.ActiveStage.Axis + "-" + mcMMC101.FirmwareVersion + ".mxc";
             saveFileDialog.Filter = "Text files (*.txt)| *.txt|Config Files (*.mxc)|*.mxc|All files (*.*)|*.*";
-            saveFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory.ToString() +"My Controller Settings" + @"\";
+            saveFileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory +"My Controller Settings" + @"\";
             saveFileDialog.DefaultExt = "mxc";
             saveFileDialog.AddExtension = true;
 
@@ -1079,7 +1079,7 @@ namespace WPF_MA10
 
                 // Standard files come by the selected name from Standard_Settings_Files under the
                 // application folder. ReadAllLines throws if that file is not there.
-                custom_settings_file = AppDomain.CurrentDomain.BaseDirectory.ToString() + @"Standard_Settings_Files\" + prod_selection;
+                custom_settings_file = AppDomain.CurrentDomain.BaseDirectory + @"Standard_Settings_Files\" + prod_selection;
 
                 settingsProgress.Maximum = System.IO.File.ReadAllLines(custom_settings_file).Length;
                 settingsProgress.Value = 0;
@@ -1139,7 +1139,7 @@ namespace WPF_MA10
                     programCMDS.AddRange(allCmds);
                     // MMC-110 and "N" firmware take the END line with a '%' prefix, matching the
                     // prefixed program lines.
-                    if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
+                    if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))
                         programCMDS.Add("%" + myController.ActiveStage.Axis + "END");
 
 
@@ -1158,14 +1158,14 @@ namespace WPF_MA10
                         // with no program number.
                         if (loop_program.IsChecked == true)
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
+                            if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.Items.Count.ToString() + ",0");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL0");
                         }
                         else
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
+                            if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.Items.Count.ToString() + ",1");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL1");
@@ -1185,14 +1185,14 @@ namespace WPF_MA10
                         }
                         if (loop_program.IsChecked == true)
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
+                            if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.SelectedIndex.ToString() + ",0");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL0");
                         }
                         else
                         {
-                            if (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal))
+                            if (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal))
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL" + pgmListBox.SelectedIndex.ToString() + ",1");
                             else
                                 programCMDS.Add(myController.ActiveStage.Axis + "PGL1");
@@ -1360,7 +1360,7 @@ namespace WPF_MA10
                     }
                     cmdsReg[i] = cmdsReg[i].TrimEnd('\r', '\n');
                     // Add percent sign prefix for certain controllers
-                    if ((myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal)) && returnWithSemis)
+                    if ((myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal)) && returnWithSemis)
                     {
                         cmdsReg[i] = "%" + cmdsReg[i];
                     }
@@ -1378,7 +1378,7 @@ namespace WPF_MA10
             }
 
             // Some controllers don't accept semicolon
-            if (returnWithSemis && (myController.ActiveStage.FirmwareVersion.ToString().StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.ToString().StartsWith("N", StringComparison.Ordinal)))
+            if (returnWithSemis && (myController.ActiveStage.FirmwareVersion.StartsWith("MMC-110", StringComparison.Ordinal) || myController.ActiveStage.FirmwareVersion.StartsWith("N", StringComparison.Ordinal)))
             {
                 for (int i = 0; i < ret.Count; i++)
                 {

@@ -70,25 +70,25 @@ using SELNOVIA.Controller.MMC100;
             // Firmware Version %d.%d.%d
             if (n != -1)
             {
-                if (Int32.TryParse(fw.ToString().Substring(0, n), out firm1))
+                if (Int32.TryParse(fw.Substring(0, n), out firm1))
                 {
-                    firm1 = Convert.ToInt32(fw.ToString().Substring(0, n));
+                    firm1 = Convert.ToInt32(fw.Substring(0, n));
                 }
                 fw = fw.Remove(0, n + 1);
                 n = fw.IndexOf('.');
                 if (n != -1)
                 {
-                    if (Int32.TryParse(fw.ToString().Substring(0, n), out firm2))
+                    if (Int32.TryParse(fw.Substring(0, n), out firm2))
                     {
-                        firm2 = Convert.ToInt32(fw.ToString().Substring(0, n));
+                        firm2 = Convert.ToInt32(fw.Substring(0, n));
                     }
                     fw = fw.Remove(0, n + 1);
                     n = fw.Length;
                     if (fw != null)
                     {
-                        if (Int32.TryParse(fw.ToString().Substring(0, n), out firm3))
+                        if (Int32.TryParse(fw.Substring(0, n), out firm3))
                         {
-                            firm3 = Convert.ToInt32(fw.ToString().Substring(0, n));
+                            firm3 = Convert.ToInt32(fw.Substring(0, n));
                         }
                     }
                 }
@@ -137,7 +137,7 @@ using SELNOVIA.Controller.MMC100;
             // Needs FirmwareVersion to be at least 5 characters long. Character index 4 of the
             // untrimmed string picks the card set: "1", then "2", then a leading "N" is tested
             // only when neither matched. Any other value shows no extra cards.
-            string cs1 = stage.FirmwareVersion.ToString().Substring(4, 1);
+            string cs1 = stage.FirmwareVersion.Substring(4, 1);
             if (cs1 == "1")
             {
                 // VMX
@@ -179,7 +179,7 @@ using SELNOVIA.Controller.MMC100;
 
                 // Needs at least 6 characters. Because character 4 is already "1", cs2 can only be
                 // "1x", so "10" and "11" are the two sub-cases.
-                string cs2 = stage.FirmwareVersion.ToString().Substring(4, 2);
+                string cs2 = stage.FirmwareVersion.Substring(4, 2);
                 if (cs2 == "10")
                 {
                     // The EDC card is added only for "10" firmware newer than 1.4.55, compared
@@ -359,7 +359,7 @@ using SELNOVIA.Controller.MMC100;
                 this.tbLSP_1.Visibility = Visibility.Visible;
                 this.lblParLSP_1.Visibility = Visibility.Visible;
             }
-            else if (stage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+            else if (stage.FirmwareVersion.Substring(0, 1) == "N")
             {
                 // REZ
                 this.lbCES_2_Top.Visibility = Visibility.Visible;

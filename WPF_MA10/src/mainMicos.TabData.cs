@@ -51,7 +51,7 @@ namespace WPF_MA10
                 // Each pass awaits VERSION_POLL_DELAY ms, so the dispatcher keeps running and can
                 // process the VER reply queued just above.
                 int polls = 0;
-                while (stage.FirmwareVersion.ToString().Equals("?") && polls++ < 100)
+                while (stage.FirmwareVersion.Equals("?") && polls++ < 100)
                 {
                     await Task.Delay(VERSION_POLL_DELAY);
                 }
@@ -61,7 +61,7 @@ namespace WPF_MA10
                         btINI.Opacity = .5;
                         // INI is enabled only for firmware whose version starts with "N", the same
                         // prefix the device tree treats as NanoDrive.
-                        if (stage.FirmwareVersion.ToString().Substring(0, 1) == "N")
+                        if (stage.FirmwareVersion.Substring(0, 1) == "N")
                         {
                             btINI.Focusable = true;
                             btINI.IsHitTestVisible = true;
@@ -209,7 +209,7 @@ namespace WPF_MA10
                     // The tree header depends on the first firmware character: "M" builds an MMC
                     // tree and "N" a NanoDrive tree. Any other character rebuilds nothing and does
                     // not call tab_parse_complete.
-                    if (axisVersionQueryPending == false && fmVer.ToString().Substring(0, 1) == "M") //MMC
+                    if (axisVersionQueryPending == false && fmVer.Substring(0, 1) == "M") //MMC
                     {
                         tvDevices.Items.Clear();
                         
@@ -225,7 +225,7 @@ namespace WPF_MA10
                         {
                             // Substring(1, 7) skips the first character and takes the next seven,
                             // or all that is left of a shorter name.
-                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + axisVersionNames[i].ToString().Substring(1, Math.Min(7, axisVersionNames[i].ToString().Length - 1)))};
+                            TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + axisVersionNames[i].Substring(1, Math.Min(7, axisVersionNames[i].Length - 1)))};
 
                             ContextMenu contextMenu = new ContextMenu();
 
@@ -257,7 +257,7 @@ namespace WPF_MA10
                         tab_parse_complete();
                 
                     }
-                    else if (axisVersionQueryPending == false && fmVer.ToString().Substring(0, 1) == "N") //NanoDrive
+                    else if (axisVersionQueryPending == false && fmVer.Substring(0, 1) == "N") //NanoDrive
                     {
                         tvDevices.Items.Clear();
 
@@ -272,13 +272,13 @@ namespace WPF_MA10
                             string tempname;
                             // The first character is skipped. An Ethernet name keeps 13
                             // characters, any other name 9, or all that is left of a shorter one.
-                            if(axisVersionNames[i].ToString().Length > 13 && axisVersionNames[i].ToString().Substring(1, 13) == "NanoDrive_Eth")
+                            if(axisVersionNames[i].Length > 13 && axisVersionNames[i].Substring(1, 13) == "NanoDrive_Eth")
                             {
-                                tempname = axisVersionNames[i].ToString().Substring(1, 13);
+                                tempname = axisVersionNames[i].Substring(1, 13);
                             }
                             else
                             {
-                                tempname = axisVersionNames[i].ToString().Substring(1, Math.Min(9, axisVersionNames[i].ToString().Length - 1));
+                                tempname = axisVersionNames[i].Substring(1, Math.Min(9, axisVersionNames[i].Length - 1));
                             }
                             TreeViewItem axisItem = new TreeViewItem(){Header = (AxisVals[i] + ": " + tempname)};
 
@@ -491,7 +491,7 @@ namespace WPF_MA10
         /// </summary>
         private void tab_parse_complete()
         {
-            Console.WriteLine("Values for " + tab_name.ToString() + " is completed.");
+            Console.WriteLine("Values for " + tab_name + " is completed.");
             tabTimeout.Stop();
 
             tabbing = false;
@@ -634,7 +634,7 @@ namespace WPF_MA10
 
                 // The "?" check comes first, so the unread value gets the full request set. If the
                 // version starts with "MMC-E", the NanoDrive_E test is never evaluated.
-                if (stage.FirmwareVersion.ToString() != "?" && (stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal) || stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal)) )
+                if (stage.FirmwareVersion != "?" && (stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal) || stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal)) )
                 {
                     // For MMC-E and NanoDrive_E firmware only VER is requested.
                     TransmitActiveStageRequest("VER", false);
@@ -690,7 +690,7 @@ namespace WPF_MA10
                     num_of_commands = 1;
                     // With || the prefix test is skipped when the version is still "?", so an
                     // unknown firmware gets the full request set.
-                    if (stage.FirmwareVersion.ToString() == "?" || !stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal))
+                    if (stage.FirmwareVersion == "?" || !stage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("MTC", false);
                         TransmitActiveStageRequest("MPL", false);
@@ -712,7 +712,7 @@ namespace WPF_MA10
                     num_of_commands = 1;
                     // Every firmware other than MMC-E gets VER plus the eight polarity, encoder,
                     // limit and home queries, nine in total.
-                    if (stage.FirmwareVersion.ToString() == "?" || !stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal))
+                    if (stage.FirmwareVersion == "?" || !stage.FirmwareVersion.StartsWith("MMC-E", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("MPL", false);
                         TransmitActiveStageRequest("EPL", false);

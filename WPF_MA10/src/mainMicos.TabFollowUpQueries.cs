@@ -78,17 +78,17 @@ namespace WPF_MA10
                 // gives 1, 0, 0), and one with no dot leaves all three at 0.
                 if (firmware_index != -1)
                 {
-                    if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_major))
+                    if (Int32.TryParse(firmware.Substring(0, firmware_index), out firmware_major))
                     {
-                        firmware_major = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                        firmware_major = Convert.ToInt32(firmware.Substring(0, firmware_index));
                     }
                     firmware = firmware.Remove(0, firmware_index+1);
                     firmware_index = firmware.IndexOf('.');
                     if (firmware_index != -1)
                     {
-                        if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_minor))
+                        if (Int32.TryParse(firmware.Substring(0, firmware_index), out firmware_minor))
                         {
-                            firmware_minor = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                            firmware_minor = Convert.ToInt32(firmware.Substring(0, firmware_index));
                         }
                         firmware = firmware.Remove(0, firmware_index + 1);
                         firmware_index = firmware.Length;
@@ -96,9 +96,9 @@ namespace WPF_MA10
                         {
                             // The length is the whole remainder, so the last part is parsed in
                             // full.
-                            if (Int32.TryParse(firmware.ToString().Substring(0, firmware_index), out firmware_patch)) 
+                            if (Int32.TryParse(firmware.Substring(0, firmware_index), out firmware_patch)) 
                             {
-                                firmware_patch = Convert.ToInt32(firmware.ToString().Substring(0, firmware_index));
+                                firmware_patch = Convert.ToInt32(firmware.Substring(0, firmware_index));
                             }
                         }
                     }
@@ -112,10 +112,10 @@ namespace WPF_MA10
                 tabbing = true;
                 Thread.Sleep(50);
                 TransmitCommand("0LCK23982");
-                if (firmware_name.ToString().Substring(0, 1) == "N")
+                if (firmware_name.Substring(0, 1) == "N")
                 {
                     // This tests the raw version string, underscore included.
-                    if (tstage.FirmwareVersion.ToString().StartsWith("NanoDrive_E", StringComparison.Ordinal))
+                    if (tstage.FirmwareVersion.StartsWith("NanoDrive_E", StringComparison.Ordinal))
                     {
                         num_of_commands = 1;
                         TransmitActiveStageRequest("VER", true);
@@ -389,10 +389,10 @@ namespace WPF_MA10
                 // Substring(4,1) needs at least five characters in firmware_name; shorter names
                 // throw into the catch block. A NanoDrive name has 'D' at index 4, so it passes
                 // this test and the 1xx and 2xx tests without matching.
-                if (firmware_name.ToString().Substring(4, 1) == "E")
+                if (firmware_name.Substring(4, 1) == "E")
                 {
                     // The hyphen stays in firmware_name, since only underscores are removed.
-                    if (firmware_name.ToString().StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
+                    if (firmware_name.StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("VER");
                         num_of_commands = 1;
@@ -406,7 +406,7 @@ namespace WPF_MA10
                 }
                 // These index-4 tests run for every name, including ones already handled by the N
                 // branch above.
-                if (firmware_name.ToString().Substring(4,1) == "1")
+                if (firmware_name.Substring(4,1) == "1")
                 {
                     lbCES_2_Top.Visibility = Visibility.Visible;
                     recCES_2.Visibility = Visibility.Visible;
@@ -417,7 +417,7 @@ namespace WPF_MA10
                     lblParREZ_1.Visibility = Visibility.Visible;
                     num_of_commands = 1;
                     tab_name = "Post-Configuration_1xx";
-                    if (firmware_name.ToString().Substring(4, 2) == "10")
+                    if (firmware_name.Substring(4, 2) == "10")
                     {
                         // The encoder and hard-stop fields are shown only for firmware newer than
                         // 1.4.55, compared part by part from the major number down. 1.4.55 and
@@ -455,7 +455,7 @@ namespace WPF_MA10
                         } 
                     }
 
-                    if (firmware_name.ToString().Substring(4, 2) == "11")
+                    if (firmware_name.Substring(4, 2) == "11")
                     {
                         lbCES_3_Top.Width = 195;
                         lbCES_3_Top.Visibility = Visibility.Visible;
@@ -512,7 +512,7 @@ namespace WPF_MA10
                     tabTimeout.Start();
                 }
 
-                else if (firmware_name.ToString().Substring(4, 1) == "2")
+                else if (firmware_name.Substring(4, 1) == "2")
                 {
                     lbCES_2_Top.Visibility = Visibility.Visible;
                     recCES_2.Visibility = Visibility.Visible;
@@ -619,9 +619,9 @@ namespace WPF_MA10
             {
                 // This tests the raw FirmwareVersion, underscore included, not the cleaned name
                 // used in postConfiguration.
-                if (firmware.ToString().Substring(4, 1) == "E")
+                if (firmware.Substring(4, 1) == "E")
                 {
-                    if (firmware.ToString().StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
+                    if (firmware.StartsWith("MMC-ETHERNET", StringComparison.Ordinal))
                     {
                         TransmitActiveStageRequest("VER");
                         num_of_commands = 1;
@@ -634,10 +634,10 @@ namespace WPF_MA10
                     }
                 }
             }
-            if (firmware.ToString().Substring(4, 1) == "1" || firmware.ToString().Substring(4, 1) == "2" || firmware.ToString().Substring(0, 1) == "N")
+            if (firmware.Substring(4, 1) == "1" || firmware.Substring(4, 1) == "2" || firmware.Substring(0, 1) == "N")
             {
                 // The length test guards the 18-character Substring.
-                if (firmware.Length > 17 && firmware.ToString().Substring(0, 18) == "NanoDrive_Ethernet")
+                if (firmware.Length > 17 && firmware.Substring(0, 18) == "NanoDrive_Ethernet")
                 {
                     TransmitActiveStageRequest("VER");
                     num_of_commands = 1;

@@ -747,7 +747,7 @@ namespace WPF_MA10
             // BaseDirectory ends with a separator, so plain concatenation builds a valid path. If
             // the folder is missing, GetFiles throws DirectoryNotFoundException, and since this
             // runs from the constructor, the window is never created.
-            DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.ToString() + "Standard_Settings_Files");
+            DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory + "Standard_Settings_Files");
             FileInfo[] Files = d.GetFiles("*.mxc");
             foreach (FileInfo file in Files)
             {
@@ -820,7 +820,7 @@ namespace WPF_MA10
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.WriteLine(ex.Message.ToString());
+                System.Diagnostics.Trace.WriteLine(ex.Message);
             }
         }
 
@@ -938,12 +938,12 @@ namespace WPF_MA10
                             // Substring(1, 9) skips the first character and needs msg to be at
                             // least 10 characters long; a shorter reply throws, and the catch
                             // below swallows it.
-                            if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 9) == "NanoDrive")
+                            if (myMsg.Command == ("VER") && msg.Substring(1, 9) == "NanoDrive")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
                                 NdConfFlag = true;
                             }
-                            else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
+                            else if (myMsg.Command == ("VER") && msg.Substring(1, 7) == "MMC-110")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
                                 NdConfFlag = false;
@@ -968,13 +968,13 @@ namespace WPF_MA10
                             // needs at least 12 characters in msg. As in the Command tab, a reply
                             // too short for it, or an axis that does not parse, is swallowed by
                             // the catch below.
-                            if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 11) == "NanoDrive_v")
+                            if (myMsg.Command == ("VER") && msg.Substring(1, 11) == "NanoDrive_v")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
                                 NdConfFlag = true;
 
                             }
-                            else if (myMsg.Command == ("VER") && msg.ToString().Substring(1, 7) == "MMC-110")
+                            else if (myMsg.Command == ("VER") && msg.Substring(1, 7) == "MMC-110")
                             {
                                 mmc110_pgm_flag[axis_detect - 1] = 1;
                                 NdConfFlag = false;
@@ -1173,7 +1173,7 @@ namespace WPF_MA10
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.WriteLine(ex.Message.ToString());
+                    System.Diagnostics.Trace.WriteLine(ex.Message);
                 }
             }
 

@@ -517,7 +517,7 @@ namespace SELNOVIA.Controller.MMC100
                 }
                 catch (Exception exe)
                 {
-                    Trace.WriteLine(exe.Message.ToString());
+                    Trace.WriteLine(exe.Message);
                 }
             }
         }

@@ -1497,7 +1497,7 @@ namespace SELNOVIA.Controller.MMC100
             }
             catch (Exception ex)
             {
-                Trace.WriteLine("Bad Response Decoding : " + ex.Message.ToString() + " " + msg);
+                Trace.WriteLine("Bad Response Decoding : " + ex.Message + " " + msg);
                 sb = new StringBuilder(1024);
                 sb.Append("Axis #" + Axis.ToString() + " ? Bad Response");
             }
