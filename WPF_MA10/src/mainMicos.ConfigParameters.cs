@@ -219,7 +219,7 @@ namespace WPF_MA10
                 tb.Width = 240;
                 tb.Height = 30;
                 tb.PasswordChar = '*';
-                tb.Font = new System.Drawing.Font("Calibri", (float)15);
+                tb.Font = new System.Drawing.Font("Calibri", 15);
 
                 System.Windows.Forms.Button OkButton = new System.Windows.Forms.Button(); //Ok button
                 OkButton.Text = "OK";

@@ -604,7 +604,7 @@ namespace WPF_MA10
             // change raised by the TabControl itself counts as a tab switch.
             if (e.OriginalSource == sender)
             {
-                if ((TabItem)tabControl.SelectedItem != null)
+                if (tabControl.SelectedItem != null)
                 {
                     String tabname = ((TabItem)tabControl.SelectedItem).Header.ToString();
                     Console.Write("Tab Switched. ");

@@ -417,7 +417,7 @@ namespace WPF_MA10
           }
           else
           {
-            updateParameterValue(tbDBDcnt, isPlusButton, (int)1);
+            updateParameterValue(tbDBDcnt, isPlusButton, 1);
           }
           break;
         case "DEC":

@@ -49,9 +49,9 @@ namespace WPF_MA10
         // Instance method used to actually coerce the DependencyProperty
         protected virtual double OnCoerceScaleValue(double value)
         {
-            // NaN becomes 1.0, meaning no scaling. The float literal widens to double.
+            // NaN becomes 1.0, meaning no scaling.
             if (double.IsNaN(value))
-                return 1.0f;
+                return 1.0;
 
             // Defines the minimum Scale down
             value = Math.Max(0.1, value);

@@ -130,7 +130,7 @@ namespace SELNOVIA.Upload.cpuLPC17
         public void LoadTransmitArray()
         {
             TxCells.Clear();
-            TxStartAddress = (int)TxList[TxListIndx].Address;
+            TxStartAddress = TxList[TxListIndx].Address;
             foreach (SELNOVIA.Firmware.cpuLPC17.Cell cel in myFlash.Pages[TxList[TxListIndx].Page].Records[TxList[TxListIndx].Record].Cells)
             {
                 TxCells.Add(cel);
