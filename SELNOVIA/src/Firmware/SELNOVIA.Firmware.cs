@@ -253,8 +253,6 @@ namespace SELNOVIA.Firmware.Folder {
     /// </summary>
     private string hexCRC(string line, int length) {
 
-      StringBuilder ret = new StringBuilder(2);
-
       byte sum = 0;
 
       // The extra 4 bytes are the length byte, the two address bytes and the type byte, which come
@@ -414,8 +412,6 @@ public class Page {
     /// and reads the length from the line itself, so every offset is shifted by one.
     /// </summary>
     public string IntelCRC(string line) {
-
-      StringBuilder ret = new StringBuilder(2);
 
       byte sum = 0;
 
@@ -683,10 +679,9 @@ namespace SELNOVIA.Controller.MMC100 {
       Count       = count;
       Position    = pos;
       Destination = dest;
-      DateTime thisDay = DateTime.Now;
       // With only three arguments, the start time is the local time of construction, to hundredths
       // of a second.
-      StartTime = thisDay.ToString("HH:mm:ss.ff");
+      StartTime = DateTime.Now.ToString("HH:mm:ss.ff");
 
     }
   }

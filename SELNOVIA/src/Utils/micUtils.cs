@@ -16,9 +16,7 @@ namespace SELNOVIA.Utils
         /// </summary>
         public static int HexToInt(string input)
         {
-            int _out;
-            _out = int.Parse(input, System.Globalization.NumberStyles.HexNumber);
-            return _out;
+            return int.Parse(input, System.Globalization.NumberStyles.HexNumber);
         }
 
         /// <summary>
@@ -27,9 +25,7 @@ namespace SELNOVIA.Utils
         /// </summary>
         public static int HexToInt16(string input)
         {
-            Int16 _out;
-            _out = Int16.Parse(input, System.Globalization.NumberStyles.HexNumber);
-            return _out;
+            return Int16.Parse(input, System.Globalization.NumberStyles.HexNumber);
         }
 
         /// <summary>
@@ -98,9 +94,7 @@ namespace SELNOVIA.Utils
         public static byte[] StrToByteArray(string str)
         {
             // Characters outside ASCII are replaced by '?' through the encoder's default fallback.
-            ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-            byte[] byteArray = asciiEncoding.GetBytes(str);
-            return byteArray;
+            return new System.Text.ASCIIEncoding().GetBytes(str);
         }
 
         ///Byte[]转十六进制形式的字符串   
@@ -360,15 +354,9 @@ namespace SELNOVIA.Utils
 
         public static double NextDouble(double min, double max)
         {
-            System.Random prng;
-            double range;
-            double decimalValue;
             // One shared Random, seeded once from the time, so calls in quick succession give
             // different values. The result lies in [min, max).
-            prng = _prng;
-            range = max - min;
-            decimalValue = prng.NextDouble();
-            return decimalValue * range + min;
+            return _prng.NextDouble() * (max - min) + min;
         }
     }
 }

@@ -73,7 +73,7 @@ namespace SELNOVIA.Controller.MMC100
         /// </summary>
         private List<mcCommand> GetCommands(XElement element)   // element must be <commands>
         {
-            List<mcCommand> cmds = element
+            return element
                                     .Elements("command")
                                     .Select(command =>
                                     new mcCommand
@@ -83,7 +83,6 @@ namespace SELNOVIA.Controller.MMC100
                                         Description = command.Attribute("description").Value,
                                         Example = command.Attribute("example").Value
                                     }).ToList();
-            return cmds;
         }
 
         /// <summary>
