@@ -23,8 +23,7 @@ namespace WPF_MA10
         /// </summary>
         private void MenuItem_Click_1(object sender, RoutedEventArgs e)
         {
-            var item = tvDevices.SelectedItem;
-            if (item is TreeViewItem selectedItem)
+            if (tvDevices.SelectedItem is TreeViewItem selectedItem)
             {
                 TextBox renameTextBox = new TextBox
                 {

@@ -535,8 +535,7 @@ namespace WPF_MA10   //=========================================================
         {
             try
             {
-                int temp=0;
-                temp = Int32.Parse(tbLoopTimer.Text);
+                int temp = Int32.Parse(tbLoopTimer.Text);
 
                 if (temp>0 )
                 {
@@ -796,9 +795,8 @@ namespace WPF_MA10   //=========================================================
 
         private void tvCommands_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<Object> e)
         {
-            mcCommand temp = (mcCommand)((TreeView)sender).SelectedValue;
-            actCmd = temp;
-            updateCmd(temp);
+            actCmd = (mcCommand)((TreeView)sender).SelectedValue;
+            updateCmd(actCmd);
         }
         private void updateCmd(mcCommand cmd)
         {
@@ -850,8 +848,7 @@ namespace WPF_MA10   //=========================================================
             try
             {
                 mcMessage tempMcMsg = new mcMessage(msg, visible);
-                StringBuilder newMessage = new StringBuilder(tempMcMsg.Command.ToUpper());
-                switch (newMessage.ToString())
+                switch (tempMcMsg.Command.ToUpper())
                 {
                     case "HOM":
                         turnOnRequestSystemStatus(SYSTEM_STATUS_DELAY_SLOW);
@@ -1099,8 +1096,7 @@ namespace WPF_MA10   //=========================================================
             }
 
             BrushConverter bc = new BrushConverter();
-            Brush OnBrush = (Brush)bc.ConvertFrom("#F5066C10");
-            rectComStatus.Fill = OnBrush;
+            rectComStatus.Fill = (Brush)bc.ConvertFrom("#F5066C10");
 
             myPort.IsValidDevice = false;
             myPort.IsDiscovery = true;

@@ -30,10 +30,9 @@ namespace WPF_MA10
             TransmitActiveStageRequest("MOT", true); //we are doing this to stop polling during timer call outs
 
             // the user has switched selections
-            int selectedItem = cbMTC.SelectedIndex;
             // SelectedIndex is 0-based and the MTC values are 1-based, so index 0 sends 1. With
             // nothing selected the index is -1, which sends 0.
-            selectedItem = selectedItem + 1;
+            int selectedItem = cbMTC.SelectedIndex + 1;
             // Changes to the motor control method are only applied locally, and the config table
             // rebuilt, while the motor is off.
             if (myController.ActiveStage.MotorOn == 0)
@@ -240,22 +239,17 @@ namespace WPF_MA10
                 newF.AcceptButton = OkButton;
                 newF.CancelButton = CancelButton;
 
-                System.Windows.Forms.DialogResult dr;
-
                 // The same form is shown repeatedly. The loop ends only on a matching password or
                 // on any result other than OK, which includes closing the window.
                 while (true)
                 {
                     // ShowDialog on a form that was already closed shows it again. The text box
                     // keeps its contents unless it is cleared, as it is on a wrong entry.
-                    dr = newF.ShowDialog();
-
-                    if (dr == System.Windows.Forms.DialogResult.OK)
+                    if (newF.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         // String == is an exact ordinal comparison, so case and trailing spaces
                         // count.
-                        string password = tb.Text;
-                        if (password == "1234")
+                        if (tb.Text == "1234")
                         {
                             System.Windows.MessageBox.Show("Password correct!", "SUCCESS");
                             TransmitCommand("0LCK23982 ", false);
@@ -1094,14 +1088,11 @@ namespace WPF_MA10
             myDlg.Filter = WPF_MA10.Properties.Settings.Default.SettingsFilter.ToString();
 
 
-            Nullable<bool> result = myDlg.ShowDialog();
-
             // ShowDialog returns a nullable bool. Cancelling gives false and writes nothing.
-            if (result == true)
+            if (myDlg.ShowDialog() == true)
             {
-                string filename = myDlg.FileName;
                 // The active stage is the one serialized. Other axes are not written by this call.
-                myController.SerializeActiveStageToFile(filename);
+                myController.SerializeActiveStageToFile(myDlg.FileName);
             }
         }
         #endregion
@@ -1125,9 +1116,8 @@ namespace WPF_MA10
             // Nothing is loaded unless the user confirms a file.
             if (myDlg.ShowDialog() == true)
             {
-                string filename = myDlg.FileName;
                 // The file is loaded into whichever stage is active at the time of the call.
-                myController.DeserializeFileToActiveStage(filename);
+                myController.DeserializeFileToActiveStage(myDlg.FileName);
             }
         }
         #endregion

@@ -69,9 +69,6 @@ namespace WPF_MA10
                     package_string = package_string.Replace(";;", ";");
                     package_string = package_string.Replace(System.Environment.NewLine, "").Replace("\r", "");
 
-                    //1 mar 2021
-                    string trimmedString = Regex.Replace(package_string, @"\s+", "");
-
                     lines = package_string.Split(';');
                 }
                 else
@@ -80,8 +77,6 @@ namespace WPF_MA10
                     package_string = package_string.Replace(System.Environment.NewLine, ";");
                     package_string = package_string.Replace(";;", ";");
                     package_string = package_string.Replace(System.Environment.NewLine, "").Replace("\r", "");
-
-                    string trimmedString = Regex.Replace(package_string, @"\s+", "");
 
                     // Here programs are split on '#' and the first two characters of each piece
                     // are dropped. "12XYZ" becomes "XYZ", and a piece of two characters or fewer
@@ -501,8 +496,7 @@ namespace WPF_MA10
             {
                 this.lblComStatus.Content = "Connected";
                 BrushConverter bc = new BrushConverter();
-                Brush c = (Brush)bc.ConvertFrom("#F5066C10");
-                this.rectComStatus.Fill = c;
+                this.rectComStatus.Fill = (Brush)bc.ConvertFrom("#F5066C10");
                 this.Ethernet_Open.Content = "Close Ethernet";
                 this.btnComOpen.IsEnabled = false;
                 this.cbAvailableSerialPorts.IsEnabled = false;
@@ -512,8 +506,7 @@ namespace WPF_MA10
             {
                 this.lblComStatus.Content = "Port Closed";
                 BrushConverter bc = new BrushConverter();
-                Brush c = (Brush)bc.ConvertFrom("#FF1E4389");
-                this.rectComStatus.Fill = c;
+                this.rectComStatus.Fill = (Brush)bc.ConvertFrom("#FF1E4389");
                 this.Ethernet_Open.Content = "Open Ethernet";
                 this.btnComOpen.IsEnabled = true;
                 this.cbAvailableSerialPorts.IsEnabled = true;

@@ -437,8 +437,6 @@ namespace WPF_MA10
         private void upload_settings_Click(object sender, RoutedEventArgs e)
         {
             bool upload_failed = false;
-            bool upload_failed_2 = false;
-            bool upload_success = false;
             string currentVersion = "";
             string tempAxisNumber = "";
             string cmd = "";
@@ -577,25 +575,13 @@ namespace WPF_MA10
             settingsUploading = false;
             msg_responses = new List<string>();
             settings_responses = new List<string>();
-            int num_right = 0;
-            int num_wrong_val = 0;
-            int num_wrong_com = 0;
-            int cmd_count = 0;
-            int flag = 0;
             settingsVerifying = true;
             settingsUploading = true;
-            StringBuilder invalid = new StringBuilder();
 
-            bool upload_failed = false;
-            bool upload_failed_2 = false;
-            bool upload_success = false;
-            bool timer3_flag = false;
-            string currentVersion = "";
             string tempAxisNumber = "";
             string[] lines;
             string cmd = "";
             int i = 0;
-            int x = 0;
             int j = 0;
 
             if (custom_settings_file_selected && myController.OpMode == opStates.ACTIVE)
@@ -722,16 +708,6 @@ namespace WPF_MA10
                     }
                     else
                     {
-                        if (msg_responses.Contains("DONSS"))
-                        {
-                            int zed = IndexOfStringInList(msg_responses, "DONSS");
-                        }
-                        if (msg_responses.Contains("ERROR!"))
-                        {
-                            int zed = IndexOfStringInList(msg_responses, "ERROR!");
-                        }
-
-
                         if (i < lines.Length)
                         {
                             if (lines[i] != "")
@@ -786,14 +762,6 @@ namespace WPF_MA10
         }
 
         /// <summary>
-        /// Returns the index of the first entry equal to text, or -1 when there is none.
-        /// </summary>
-        private int IndexOfStringInList(List<string> list, string text)
-        {
-            return list.IndexOf(text);
-        }
-
-        /// <summary>
         /// This is the second pass of verification. It re-reads the file, one line per 50 ms tick,
         /// and compares each data line with the entry of settings_responses for that data line.
         /// The last tick reports the counts and restores the timers and the axis selector.
@@ -802,8 +770,6 @@ namespace WPF_MA10
         {
 
             settingsUploading = true;
-            int flag = 0;
-            StringBuilder invalid = new StringBuilder();
             int cmd_count = 0;
             int num_wrong_val = 0;
             int num_wrong_com = 0;
@@ -813,10 +779,6 @@ namespace WPF_MA10
 
 
 
-            bool upload_failed = false;
-            bool upload_failed_2 = false;
-            bool upload_success = false;
-            string currentVersion = "";
             string tempAxisNumber = "";
             string cmd = "";
             int i = 0;
@@ -998,7 +960,6 @@ namespace WPF_MA10
 
         private void cbSS_DropDownClosed(object sender, EventArgs e)
         {
-            bool flag = true;
             string value = "";
             if (cb_selected_stage.SelectedItem == null)
             {

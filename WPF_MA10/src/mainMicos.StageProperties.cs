@@ -479,8 +479,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            BitmapImage sr = new BitmapImage(sri);
-            imgInd07.Source = sr;
+            imgInd07.Source = new BitmapImage(sri);
 
             if (statRegister >= 64)
             {
@@ -491,8 +490,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd06.Source = sr;
+            imgInd06.Source = new BitmapImage(sri);
 
             if (statRegister >= 32)
             {
@@ -503,8 +501,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd05.Source = sr;
+            imgInd05.Source = new BitmapImage(sri);
 
             if (statRegister >= 16)
             {
@@ -515,8 +512,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd04.Source = sr;
+            imgInd04.Source = new BitmapImage(sri);
 
             if (statRegister >= 8)
             {
@@ -527,8 +523,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd03.Source = sr;
+            imgInd03.Source = new BitmapImage(sri);
 
             if (statRegister >= 4)
             {
@@ -539,8 +534,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd02.Source = sr;
+            imgInd02.Source = new BitmapImage(sri);
 
             if (statRegister >= 2)
             {
@@ -551,8 +545,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd01.Source = sr;
+            imgInd01.Source = new BitmapImage(sri);
 
             if (statRegister >= 1)
             {
@@ -563,8 +556,7 @@ using SELNOVIA.Controller.MMC100;
             {
                 sri = new Uri("pack://application:,,,/Images/bullet_ball_glass_dgrey.png");
             }
-            sr = new BitmapImage(sri);
-            imgInd00.Source = sr;
+            imgInd00.Source = new BitmapImage(sri);
         }
 
         /// <summary>
@@ -572,8 +564,7 @@ using SELNOVIA.Controller.MMC100;
         /// </summary>
         private void hndlUpdateByteStatus()
         {
-            int statusByte = myController.ActiveStage.SystemStatusByte;
-            updateByteStatus(statusByte);
+            updateByteStatus(myController.ActiveStage.SystemStatusByte);
         }
 
         /// <summary>

@@ -125,11 +125,10 @@ namespace WPF_MA10
                 tmrChangeValidation.IsEnabled = true;
 
                 //Start the first click because the page will already be loaded
-                var FirstTabClicked = tcMain;
                 // This throws if no tab is selected or if the selected item is not a TabItem.
                 // Headers are matched by exact text, so renaming a tab header skips its setup
                 // without any error. The headers are distinct, so at most one branch runs.
-                string FirstTabName = ((TabItem)FirstTabClicked.SelectedItem).Header.ToString();
+                string FirstTabName = ((TabItem)tcMain.SelectedItem).Header.ToString();
                 Console.Write("Initial Tab Start. ");
                 Console.WriteLine("This Tab is " + FirstTabName);
                 if (FirstTabName == "Commands")

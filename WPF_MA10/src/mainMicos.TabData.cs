@@ -171,10 +171,9 @@ namespace WPF_MA10
                         lblActiveStageProperties.Content = "Axis " + stage.Axis.ToString() + " : Startup Parameters";
                         SettingsAxisNumber.Content = stage.Axis.ToString();
 
-                        int axis_number = cbCmdAxis.SelectedIndex;
                         // Clearing the flag means later visits to the System tab for this axis
                         // complete directly instead of going through postSystem.
-                        ThisIsNewAxis[axis_number] = 0;
+                        ThisIsNewAxis[cbCmdAxis.SelectedIndex] = 0;
                     }
                 }
                   // The device tree is rebuilt only when axisVersionPending[0] is 1. Otherwise

@@ -1160,8 +1160,7 @@ namespace WPF_MA10
                         {
 
                             BrushConverter bc = new BrushConverter();
-                            Brush check_mark = (Brush)bc.ConvertFrom("#FF1E4389");
-                            this.rectComStatus.Fill = check_mark;
+                            this.rectComStatus.Fill = (Brush)bc.ConvertFrom("#FF1E4389");
 
                             this.cbAvailableSerialPorts.IsEnabled = true;
                             this.btnComOpen.Content = "Open Port";
