@@ -184,10 +184,10 @@ namespace WPF_MA10
             controller_settings = new List<string>();
             int i = 0;
 
-            DispatcherTimer timer = new DispatcherTimer();
+            DispatcherTimer piezoTimer = new DispatcherTimer();
 
-            timer.Interval = TimeSpan.FromMilliseconds(100);
-            timer.Tick += (sender2, e2) =>
+            piezoTimer.Interval = TimeSpan.FromMilliseconds(100);
+            piezoTimer.Tick += (sender2, e2) =>
             {
                 settingsProgress.Minimum = 0;
                 settingsProgress.Maximum = piezo.Length;
@@ -196,7 +196,7 @@ namespace WPF_MA10
                 TransmitActiveStageRequest(piezo[i]);
                 if (i == piezo.Length - 1)
                 {
-                    timer.Stop();
+                    piezoTimer.Stop();
                     resumeAllTimers();
                     writetofile(piezo);
                     i = 0;
@@ -206,17 +206,17 @@ namespace WPF_MA10
             };
 
 
-            DispatcherTimer timer2 = new DispatcherTimer();
+            DispatcherTimer stepperTimer = new DispatcherTimer();
 
-            timer2.Interval = TimeSpan.FromMilliseconds(100);
-            timer2.Tick += (sender2, e2) =>
+            stepperTimer.Interval = TimeSpan.FromMilliseconds(100);
+            stepperTimer.Tick += (sender2, e2) =>
             {
                 progBarMsg.Content = String.Format("{0:0}", settingsProgress.Value / settingsProgress.Maximum * 100) + "%";
                 settingsProgress.Value++;
                 TransmitActiveStageRequest(stepper[i]);
                 if (i == stepper.Length - 1)
                 {
-                    timer2.Stop();
+                    stepperTimer.Stop();
                     resumeAllTimers();
                     writetofile(stepper);
                     i = 0;
@@ -225,17 +225,17 @@ namespace WPF_MA10
             };
 
 
-            DispatcherTimer timer3 = new DispatcherTimer();
+            DispatcherTimer ndTimer = new DispatcherTimer();
 
-            timer3.Interval = TimeSpan.FromMilliseconds(100);
-            timer3.Tick += (sender2, e2) =>
+            ndTimer.Interval = TimeSpan.FromMilliseconds(100);
+            ndTimer.Tick += (sender2, e2) =>
             {
                 progBarMsg.Content = String.Format("{0:0}", settingsProgress.Value / settingsProgress.Maximum * 100) + "%";
                 settingsProgress.Value++;
                 TransmitActiveStageRequest(ND[i]);
                 if (i == ND.Length - 1)
                 {
-                    timer3.Stop();
+                    ndTimer.Stop();
                     resumeAllTimers();
                     writetofile(ND);
                     i = 0;
@@ -260,19 +260,19 @@ namespace WPF_MA10
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = piezo.Length;
-                        timer.Start();
+                        piezoTimer.Start();
                     }
                     else if (myController.ActiveStage.FirmwareVersion.Substring(4, 1) == "2")
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = stepper.Length;
-                        timer2.Start();
+                        stepperTimer.Start();
                     }
                     else if (myController.ActiveStage.FirmwareVersion.Substring(0, 1) == "N")
                     {
                         settingsProgress.Value = 0;
                         settingsProgress.Maximum = ND.Length;
-                        timer3.Start();
+                        ndTimer.Start();
                     }
 
 
@@ -449,10 +449,10 @@ namespace WPF_MA10
                 settingsProgress.Value = 0;
                 stopAllTimers();
                 string[] lines = System.IO.File.ReadAllLines(custom_settings_file);
-                DispatcherTimer timer2 = new DispatcherTimer();
+                DispatcherTimer uploadTimer = new DispatcherTimer();
 
-                timer2.Interval = TimeSpan.FromMilliseconds(20);
-                timer2.Tick += (sender2, e2) =>
+                uploadTimer.Interval = TimeSpan.FromMilliseconds(20);
+                uploadTimer.Tick += (sender2, e2) =>
                 {
                   
                    
@@ -475,7 +475,7 @@ namespace WPF_MA10
                             saveSettings();
                         }
                         settingsProgress.Value = settingsProgress.Maximum;
-                        timer2.Stop();
+                        uploadTimer.Stop();
                         resumeAllTimers();
                         cbCmdAxis.IsEnabled = true;
                     }
@@ -547,7 +547,7 @@ namespace WPF_MA10
                 tmrSendQueue.Stop();
                 MsgQue.Clear();
                 tmrSendQueue.Start();
-                timer2.Start();
+                uploadTimer.Start();
                 // The tick reads ActiveStage.Axis on every line, so the axis selector stays
                 // disabled until the final tick turns it back on.
                 cbCmdAxis.IsEnabled = false;
@@ -674,10 +674,10 @@ namespace WPF_MA10
 
                 settingsUploading = true;
 
-                DispatcherTimer timer4 = new DispatcherTimer();
+                DispatcherTimer verifyTimer = new DispatcherTimer();
 
-                timer4.Interval = TimeSpan.FromMilliseconds(190);
-                timer4.Tick += (sender2, e2) =>
+                verifyTimer.Interval = TimeSpan.FromMilliseconds(190);
+                verifyTimer.Tick += (sender2, e2) =>
                 {
                     if (i >= lines.Length)
                     {
@@ -691,7 +691,7 @@ namespace WPF_MA10
                         }
 
 
-                        timer4.Stop();
+                        verifyTimer.Stop();
                         resumeAllTimers();
                         for (int p = 0; p < msg_responses.Count && p < settings_responses.Count; p++)
                         {
@@ -751,12 +751,12 @@ namespace WPF_MA10
 
                     }
                 };
-                timer4.Start();
+                verifyTimer.Start();
                 settingsProgress.Value = 0;
                 settingsProgress.Minimum = 0;
                 settingsProgress.Maximum = 70;
             }
-            // This runs before the first timer4 tick, so settings_responses is empty when the
+            // This runs before the first verifyTimer tick, so settings_responses is empty when the
             // first line goes out.
             settings_responses = new List<string>();
         }
@@ -788,10 +788,10 @@ namespace WPF_MA10
               
                 stopAllTimers();
                 string[] lines = System.IO.File.ReadAllLines(custom_settings_file);
-                DispatcherTimer timer2 = new DispatcherTimer();
+                DispatcherTimer compareTimer = new DispatcherTimer();
 
-                timer2.Interval = TimeSpan.FromMilliseconds(50);
-                timer2.Tick += (sender2, e2) =>
+                compareTimer.Interval = TimeSpan.FromMilliseconds(50);
+                compareTimer.Tick += (sender2, e2) =>
                 {
                     if (i == lines.Length)
                     {
@@ -822,7 +822,7 @@ namespace WPF_MA10
                         }
                        
                         settingsProgress.Value = settingsProgress.Maximum;
-                        timer2.Stop();
+                        compareTimer.Stop();
                         resumeAllTimers();
                         cbCmdAxis.IsEnabled = true;
                         settingsUploading = false;
@@ -943,7 +943,7 @@ namespace WPF_MA10
                 tmrSendQueue.Stop();
                 MsgQue.Clear();
                 tmrSendQueue.Start();
-                timer2.Start();
+                compareTimer.Start();
                 cbCmdAxis.IsEnabled = false;
                 // Verification starts at 55 of 100 on the shared progress bar.
                 settingsProgress.Value = 55;
