@@ -467,20 +467,18 @@ namespace WPF_MA10
       switch (btn.Name.Substring(6, 3))
       {
         case "ACC":
-          System.Windows.Controls.TextBox tbr = tbACC;
-          if (tbr.Text.Length > 0)
+          if (tbACC.Text.Length > 0)
           {
             // Text box names carry the command code at chars 2-4, so "tbACC" sends "ACC".
-            TransmitActiveStageCmd(tbr.Name.Substring(2, 3), tbr.Text, true);
-            TransmitActiveStageRequest(tbr.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbACC.Name.Substring(2, 3), tbACC.Text, true);
+            TransmitActiveStageRequest(tbACC.Name.Substring(2, 3), true);
           }
           break;
         case "AMX":
-          System.Windows.Controls.TextBox tbe = tbAMX;
-          if (tbe.Text.Length > 0)
+          if (tbAMX.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbe.Name.Substring(2, 3), tbe.Text, true);
-            TransmitActiveStageRequest(tbe.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbAMX.Name.Substring(2, 3), tbAMX.Text, true);
+            TransmitActiveStageRequest(tbAMX.Name.Substring(2, 3), true);
           }
           break;
         case "DBD":
@@ -489,29 +487,26 @@ namespace WPF_MA10
           TransmitActiveStageRequest("DBD", true);
           break;
         case "DEC":
-          System.Windows.Controls.TextBox tbt = tbDEC;
-          if (tbt.Text.Length > 0)
+          if (tbDEC.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbt.Name.Substring(2, 3), tbt.Text, true);
-            TransmitActiveStageRequest(tbt.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbDEC.Name.Substring(2, 3), tbDEC.Text, true);
+            TransmitActiveStageRequest(tbDEC.Name.Substring(2, 3), true);
           }
           break;
         case "ENC":
-          System.Windows.Controls.TextBox tbz = tbENC;
-          if (tbz.Text.Length > 0)
+          if (tbENC.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbz.Name.Substring(2, 3), tbz.Text, true);
-            TransmitActiveStageRequest(tbz.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbENC.Name.Substring(2, 3), tbENC.Text, true);
+            TransmitActiveStageRequest(tbENC.Name.Substring(2, 3), true);
             // A change to ENC also re-reads VMX.
             TransmitActiveStageRequest("VMX", true);
           }
           break;
         case "JAC":
-          System.Windows.Controls.TextBox tb = tbJAC;
-          if (tb.Text.Length > 0)
+          if (tbJAC.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tb.Name.Substring(2, 3), tb.Text, true);
-            TransmitActiveStageRequest(tb.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbJAC.Name.Substring(2, 3), tbJAC.Text, true);
+            TransmitActiveStageRequest(tbJAC.Name.Substring(2, 3), true);
           }
           break;
         case "PID":
@@ -519,27 +514,24 @@ namespace WPF_MA10
           TransmitActiveStageRequest("PID", true);
           break;
         case "TLN":
-          System.Windows.Controls.TextBox tbg = tbTLN;
-          if (tbg.Text.Length > 0)
+          if (tbTLN.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbg.Name.Substring(2, 3), tbg.Text, true);
-            TransmitActiveStageRequest(tbg.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbTLN.Name.Substring(2, 3), tbTLN.Text, true);
+            TransmitActiveStageRequest(tbTLN.Name.Substring(2, 3), true);
           }
           break;
         case "TLP":
-          System.Windows.Controls.TextBox tbi = tbTLP;
-          if (tbi.Text.Length > 0)
+          if (tbTLP.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbi.Name.Substring(2, 3), tbi.Text, true);
-            TransmitActiveStageRequest(tbi.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbTLP.Name.Substring(2, 3), tbTLP.Text, true);
+            TransmitActiveStageRequest(tbTLP.Name.Substring(2, 3), true);
           }
           break;
         case "VEL":
-          System.Windows.Controls.TextBox tbo = tbVEL;
-          if (tbo.Text.Length > 0)
+          if (tbVEL.Text.Length > 0)
           {
-            TransmitActiveStageCmd(tbo.Name.Substring(2, 3), tbo.Text, true);
-            TransmitActiveStageRequest(tbo.Name.Substring(2, 3), true);
+            TransmitActiveStageCmd(tbVEL.Name.Substring(2, 3), tbVEL.Text, true);
+            TransmitActiveStageRequest(tbVEL.Name.Substring(2, 3), true);
           }
           break;
         default:
