@@ -44,7 +44,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Discovery and replies (L1, L2)
+        #region Discovery and replies
         [Theory]
         [InlineData(new[] { 1, 3 }, 10, opStates.ACTIVE)]
         [InlineData(new int[0], 3, opStates.INACTIVE)]
@@ -88,7 +88,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Terminal and properties (L3, L4)
+        #region Terminal and properties
         [Fact]
         public void TerminalTextIsGivenForVisibleRequestsOnly()
         {
@@ -125,7 +125,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Settings file (L5)
+        #region Settings file
         [Fact]
         public void StageSettingsAreSavedAndLoadedIntoTheActiveStage()
         {
@@ -146,7 +146,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Command reference (L6)
+        #region Command reference
         [Fact]
         public void ShippedCommandReferenceAndTypedHistory()
         {
@@ -162,7 +162,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Command messages (L7)
+        #region Command messages
         [Fact]
         public void TypedCommandIsSplitIntoAxisCommandAndData()
         {

@@ -27,7 +27,7 @@ namespace SELNOVIA.Tests
             return file;
         }
 
-        #region 24-bit Intel-HEX image (L8)
+        #region 24-bit Intel-HEX image
         [Fact]
         public void DiskFileIsNormalizedTransmittedAndComparedToTheChip()
         {
@@ -89,7 +89,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region LPC17 upload (L9)
+        #region LPC17 upload
         [Fact]
         public void IntelHexRecordChecksItsLengthAndChecksum()
         {
@@ -126,7 +126,7 @@ namespace SELNOVIA.Tests
         }
         #endregion
 
-        #region Upload history (L10)
+        #region Upload history
         [Fact]
         public void UploadHistoryIsWrittenAndReadBack()
         {
