@@ -16,7 +16,6 @@ using LiveCharts.Wpf;
 using System.Windows.Threading;
 using System.Threading;
 using System.Net.NetworkInformation;
-using System.Text.RegularExpressions;
 
 
 

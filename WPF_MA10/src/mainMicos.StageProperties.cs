@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using System.Xml.Linq;
-using System.Windows.Markup;
 using LiveCharts;
 using LiveCharts.Wpf;
 using SELNOVIA.Controller;

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using System.Diagnostics;
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using System.Text;
 using SELNOVIA.Utils;
 
 namespace SELNOVIA.Firmware
